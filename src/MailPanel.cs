@@ -28,7 +28,7 @@ public class MailPanel : MonoBehaviour
 	{
 		mailID = PlayerProfile.Mail[mid].mid;
 		if (!PlayerProfile.Mail[mid].isRead) {
-			PlayerProfile.updateMail(mailID, MailAction.SetRead, new ZallaDexProfileCallback(OnMailUpdated));
+			PlayerProfile.updateMail(mailID, MailAction.Read, new ZallaDexProfileCallback(OnMailUpdated));
 		}
 		collecting = false;
 		StringBuilder sb = new StringBuilder();

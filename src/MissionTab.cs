@@ -15,7 +15,7 @@ public class MissionTab : MonoBehaviour {
 			missionText.text = string.Empty;
 			replayButtons[6].SetActive(false);
 		} else {
-			string missionName = (SaveData.instance.currentMission<=5)?"coinMission":"growMission";
+			string missionName = ((int)SaveData.instance.currentMission<=5)?"coinMission":"growMission";
 			StringBuilder strB = new StringBuilder("[000000]【");
 			strB.Append(TextLocalization.Language.text(missionName));
 			strB.Append("】\n");

@@ -416,7 +416,7 @@ public class SheepSpawner : MBehaviour {
 			}
 		}
 		// After the tutorial a mission is created when none is active, with progress reset.
-		if (SaveData.instance.tutorialStage > 20 && SaveData.instance.currentMission == ShepherdMission.MissionType.none) {
+		if (SaveData.instance.tutorialStage > 20 && SaveData.instance.currentMission == ShepherdMissionEnum.none) {
 			SaveData.instance.currentMission = ShepherdMission.Generate();
 			SaveData.instance.missionProgress = 0;
 		}
