@@ -6,8 +6,11 @@ using UnityEngine;
 /// </summary>
 public class ShepherdMission
 {
+	static ShepherdMissionEnum finished;
+
 	public static ShepherdMissionEnum Generate()
 	{
+		finished = SaveData.instance.currentMission;
 		// Random.Range with ints excludes the upper bound, so this picks values 1 to 9; none
 		// (assumed 0) is never drawn.
 		ShepherdMissionEnum shepherdMissionEnum = (ShepherdMissionEnum)Random.Range(1, 10);
@@ -34,8 +37,8 @@ public class ShepherdMission
 			case ShepherdMissionEnum.coin1k:
 				if (SaveData.instance.missionProgress >= 1000)
 				{
-					// The reward is paid in the dialog callback, which reads currentMission at
-					// that time, so it must still hold the finished mission when Rewarded runs.
+					// The reward is paid in the dialog callback, by the mission that Generate
+					// records as finished before it draws the next one.
 					DialogWindow.Add(TextLocalization.Language.dialog("A061", Rewarded));
 					// These shown amounts must match the GetReward call for the same mission in
 					// Rewarded.
@@ -146,11 +149,11 @@ public class ShepherdMission
 	}
 
 	/// <summary>
-	/// Pays by whatever mission is current when the dialog answers; the result flag is ignored.
+	/// Pays by the finished mission when the dialog answers; the result flag is ignored.
 	/// </summary>
 	private static void Rewarded(bool result)
 	{
-		switch (SaveData.instance.currentMission)
+		switch (finished)
 		{
 		case ShepherdMissionEnum.coin1k:
 			GetReward(10, 50);

@@ -33,9 +33,11 @@ public static class World
 		throw new Exception("GameServer did not start");
 	}
 
-	// A clean start: no objects, no saved data, no game singletons left from another test.
+	// A clean start: no objects, no saved data, no game singletons left from another test (Release drops the
+	// backend client's sign-in listeners, which Host.Reset alone would leave behind).
 	public static void Fresh()
 	{
+		ElbeTix.PlayerProfile.Release();
 		Host.Reset();
 		if (Directory.Exists(Data)) Directory.Delete(Data, true);
 		Directory.CreateDirectory(Data);

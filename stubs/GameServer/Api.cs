@@ -103,7 +103,11 @@ partial class Store
 				p.CheckinRow = p.Row % 7 + 1; p.CheckinTotal++; p.LastCheckin = DateTime.Now;
 				var ci = Info(p); ci["checkinReward"] = p.CheckinRow;
 				return ci;
-			case "extraLevel": return new();
+			case "extraLevel":
+				var xl = new JsonObject();
+				foreach (var l in levels.Where(l => (l.game == "" || l.game == p.Game) && l.until > DateTime.Now))
+					xl[l.id] = new JsonObject { ["levelData"] = l.data?.DeepClone(), ["remainSec"] = (int)(l.until - DateTime.Now).TotalSeconds, ["taken"] = p.Stages.ContainsKey(l.id) ? 1 : 0 };
+				return xl;
 			case "getMail":
 				return new() { ["array"] = Arr(p.Mails.Where(m => !m.Deleted).Select(m => (JsonNode)new JsonObject
 				{
@@ -206,7 +210,7 @@ partial class Store
 				return new() { ["array"] = new JsonArray(new JsonObject { ["level"] = lv, ["xplow"] = 5 * lv * (lv - 1), ["xp"] = 5 * lv * (lv + 1) }) };
 			case "iap-gp":
 				// Hands out transaction ids; no receipt is ever verified here, so billing stays unpaid.
-				if (V("tid") is not string tid)
+				if (V("tid")?.Trim('"') is not string tid)
 				{
 					var id = "T" + Convert.ToHexStringLower(System.Security.Cryptography.RandomNumberGenerator.GetBytes(8));
 					p.Tids[id] = V("sku");

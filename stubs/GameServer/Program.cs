@@ -1,5 +1,6 @@
 // Stands in for the game's backend: a Kestrel app that answers PlayerProfile's .php calls (reached through http_proxy,
-// so only the path's last segment counts), Facebook's profile pictures, and an admin form that sends mail to a player.
+// so only the path's last segment counts), Facebook's profile pictures, and admin forms that send mail to a player
+// (/admin/mail) and open extra levels (/admin/level).
 // Start: dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:PORT [--data DIR] [--game ID]
 using System.Net;
 using System.Text.Json.Nodes;
@@ -27,18 +28,20 @@ app.Run(async ctx =>
 		ctx.Response.ContentType = json ? "application/json; charset=utf-8" : "text/plain; charset=utf-8";
 		await ctx.Response.WriteAsync(body);
 	}
-	else if (segs.Length == 2 && segs[0] == "admin" && last == "mail")
+	else if (segs.Length == 2 && segs[0] == "admin" && last is "mail" or "level")
 	{
 		if (!HttpMethods.IsPost(req.Method))
 		{
 			ctx.Response.ContentType = "text/html; charset=utf-8";
-			await ctx.Response.WriteAsync("<form method=post><p>Player id or name <input name=player> Game <input name=game></p>" +
+			await ctx.Response.WriteAsync(last == "level" ? "<form method=post><p>Game (blank for all) <input name=game> Level id <input name=id> " +
+				"Hours open <input name=hours value=24></p><p>Data (JSON or text)</p><p><textarea name=data></textarea></p><button>Add</button></form>" :
+				"<form method=post><p>Player id or name <input name=player> Game <input name=game></p>" +
 				"<p>Sender <input name=sender value=Support> Title <input name=title></p><p><textarea name=message></textarea></p>" +
 				"<p>Reward <select name=rewardType><option value=''>none<option value=0>currency<option value=1>item</select> " +
 				"kind (coin/gem/tickC/tickG or a number) <input name=reward> amount <input name=amount></p><button>Send</button></form>");
 			return;
 		}
-		var (code, answer) = store.AdminMail(f);
+		var (code, answer) = last == "level" ? store.AdminLevel(f) : store.AdminMail(f);
 		ctx.Response.StatusCode = code;
 		ctx.Response.ContentType = "application/json; charset=utf-8";
 		await ctx.Response.WriteAsync(answer);

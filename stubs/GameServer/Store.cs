@@ -37,6 +37,7 @@ partial class Store
 	static readonly Dictionary<string, int> Worth = new() { ["coin"] = 1, ["gem"] = 100, ["tickC"] = 400, ["tickG"] = 1000 };
 
 	readonly List<Player> players = [];
+	readonly List<(string game, string id, JsonNode data, DateTime until)> levels = [];
 	readonly Dictionary<string, Player> tokens = [];
 	readonly string data, contentRoot, onlyGame;
 	int nextPet = 1, nextMail = 1;
@@ -115,7 +116,7 @@ partial class Store
 		players.Remove(p); players.Add(p);
 		p.Device = device;
 		if (!string.IsNullOrEmpty(lang)) p.Lang = lang;
-		if (p.Token != null) tokens.Remove(p.Token);
+		// Earlier tokens stay valid: PlayerProfile posts friend lists with the token it holds while a new login runs.
 		tokens[p.Token = Token()] = p;
 		return p;
 	}
@@ -178,7 +179,23 @@ partial class Store
 
 partial class Store
 {
-	// The admin form: player (id, with or without dots, or nick), optional game, sender, title, message,
+	// The admin level form: optional game (blank for all), id, data (JSON or plain text), hours it stays open.
+	public (int, string) AdminLevel(Dictionary<string, string> f)
+	{
+		lock (this)
+		{
+			string V(string k) => f.GetValueOrDefault(k)?.Trim() ?? "";
+			if (V("id") == "" || !double.TryParse(V("hours"), NumberStyles.Float, CultureInfo.InvariantCulture, out var h))
+				return (400, new JsonObject { ["error"] = "need id and hours" }.ToJsonString());
+			JsonNode data;
+			try { data = JsonNode.Parse(V("data")); } catch (System.Text.Json.JsonException) { data = V("data"); }
+			levels.RemoveAll(l => l.game == V("game") && l.id == V("id"));
+			levels.Add((V("game"), V("id"), data, DateTime.Now.AddHours(h)));
+			return (200, new JsonObject { ["id"] = V("id"), ["remainSec"] = (int)(h * 3600) }.ToJsonString());
+		}
+	}
+
+	// The admin mail form: player (id, with or without dots, or nick), optional game, sender, title, message,
 	// rewardType (0 currency / 1 item, blank for none), reward (currency name or number), amount.
 	public (int, string) AdminMail(Dictionary<string, string> f)
 	{
