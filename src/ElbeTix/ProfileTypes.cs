@@ -7,7 +7,7 @@ namespace ElbeTix {
 	public delegate void ZallaDexFbInviteCallback(string error, string[] recipients);
 	public delegate void ZallaDexPictureCallback(string error, Texture2D picture);
 
-	public class PlayerInfo {
+	public struct PlayerInfo {
 		public string pid, nick, googleID, fbID;
 		public int checkinRow, checkinTotal, checkinReward, nextCheckin, friendCount;
 		public bool canCheckin;
