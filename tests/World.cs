@@ -33,15 +33,22 @@ public static class World
 		throw new Exception("GameServer did not start");
 	}
 
-	// A clean start: no objects, no saved data, no game singletons left from another test (Release drops the
-	// backend client's sign-in listeners, which Host.Reset alone would leave behind).
-	public static void Fresh()
+	// A restart: no objects and no game singletons left from the last run (Release drops the backend client's
+	// sign-in listeners, which Host.Reset alone would leave behind); the saved data stays.
+	public static void Restart()
 	{
 		ElbeTix.PlayerProfile.Release();
 		Host.Reset();
+		SaveData.cloudLoading = false;
+		typeof(SaveData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+	}
+
+	// A clean start: a restart without saved data.
+	public static void Fresh()
+	{
+		Restart();
 		if (Directory.Exists(Data)) Directory.Delete(Data, true);
 		Directory.CreateDirectory(Data);
-		typeof(SaveData).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
 	// Runs frames until cond holds; false after the time limit.

@@ -74,8 +74,12 @@ public class SPFacebook : SA_Singleton<SPFacebook>
 		if (OnInitCompleteAction != null) OnInitCompleteAction();
 	}
 
-	public void Login()
+	// The sign-in dialog answers on a later frame.
+	public void Login() => StartCoroutine(Answer());
+
+	System.Collections.IEnumerator Answer()
 	{
+		yield return null;
 		string[] u = NativeSettings.Account("FB_USER");
 		IsLoggedIn = u != null;
 		Debug.Log(IsLoggedIn ? "Facebook: logged in as " + u[1] : "Facebook: login refused");
