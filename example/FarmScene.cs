@@ -28,6 +28,7 @@ public static class FarmScene
 	}
 	static UILabel L(string n, GameObject p, string text = "", float x = 0, float y = 0) => A<UILabel>(G(n, p, x, y), l => l.text = text);
 	static UISprite S(Component c) => c.GetComponent<UISprite>();
+	static void K(Component c, string key) => A<TextLocalization.LocalizedLabel>(L("Label", c.gameObject).gameObject, k => k.key = key);
 	static UISprite W(string n, GameObject p, float x = 0, float y = 0) => A<UISprite>(G(n, p, x, y));
 	static GameObject Thing(string n, GameObject p, float x, float y, bool on = true)
 	{
@@ -153,7 +154,7 @@ public static class FarmScene
 			c.scrollView = A<UIPanel>(G("List", rank)); c.boardBody = L("Body", c.scrollView.gameObject);
 		});
 		Group("playerLvl sheepSold dailyRevenue sheepUnlocked".Split(' ').Select((k, i) => B<LeaderBoardKeyButton>(k, rank, -350, 100 - 70 * i, b =>
-			{ b.key = k; b.boardController = lb; b.mySprite = S(b); b.defaultButton = i == 0; })).ToArray(), (b, o) => b.neigbor = o);
+			{ b.key = k; b.boardController = lb; b.mySprite = S(b); b.defaultButton = i == 0; K(b, k); })).ToArray(), (b, o) => b.neigbor = o);
 		Group(Enum.GetValues<leaderboardType>().Select((t, i) => B<LeaderBoardBoardButton>(t.ToString(), rank, -100 + 100 * i, -200, b =>
 			{ b.type = t; b.boardController = lb; b.mySprite = S(b); b.defaultButton = i == 0; })).ToArray(), (b, o) => b.neigbor = o);
 
@@ -168,7 +169,7 @@ public static class FarmScene
 
 		var gal = Panel("Gallery", farm);
 		var gl = G("List", gal);
-		var glp = A<UIPanel>(gl, p => p.baseClipRegion = new Vector4(0, 0, 800, 320));
+		var glp = A<UIPanel>(gl, p => p.baseClipRegion = new Vector4(0, 0, 800, 400));
 		var sv = A<UIScrollView>(gl, s => s.horizontalScrollBar = A<UIProgressBar>(G("Bar", gal, 0, -200)));
 		A<ScrollViewArrows>(gl, a => { a.myScrollView = sv; a.leftArrow = W("Left", gal, -380, 0).gameObject; a.rightArrow = W("Right", gal, 380, 0).gameObject; });
 		A<GalleryPanel>(gal, g =>
@@ -210,8 +211,8 @@ public static class FarmScene
 		Open("SheepButton", observe, 3);
 		A<TutorialButton>(Open("MissionButton", mission, 4).gameObject, t => { t.tutorialStage = 7; t.triggerEvent = 11; });
 		Open("MailButton", mail, 5);
-		Open("SupportButton", support, 6);
-		Open("RankingButton", rank, 7);
+		K(Open("SupportButton", support, 6), "customerService");
+		K(Open("RankingButton", rank, 7), "ldrboard");
 		Open("ProfileButton", prof, 8);
 		Open("GalleryButton", gal, 9);
 		Open("SettingsButton", set, 10);
