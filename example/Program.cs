@@ -65,10 +65,7 @@ static class Program
 		switch (a[0])
 		{
 			case "press":
-				Msg(go, "OnPress", true);
-				Tick();
-				Msg(go, "OnPress", false);
-				Msg(go, "OnClick", null);
+				SceneKit.Press(go, Tick);
 				break;
 			case "drag":
 				float dx = a.Length > 3 ? F(a[2]) : 100, dy = a.Length > 3 ? F(a[3]) : 0;

@@ -33,6 +33,15 @@ public static class SceneKit
 		return c;
 	}
 
+	// NGUI's touch on an object: OnPress(true), a frame, OnPress(false), OnClick.
+	public static void Press(GameObject go, Action frame)
+	{
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		frame();
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+	}
+
 	public static UILabel Label(string name, GameObject parent, string text = "")
 		=> Make<UILabel>(name, parent, l => l.text = text);
 }

@@ -104,10 +104,7 @@ public class FarmTests : IDisposable
 	{
 		var g = O(path);
 		Host.Frame();
-		g.SendMessage("OnPress", true);
-		Host.Frame();
-		g.SendMessage("OnPress", false);
-		g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		SceneKit.Press(g, Host.Frame);
 	}
 
 	static void Send(string path) => O(path).SendMessage("confirmBuy");

@@ -88,10 +88,7 @@ public class PanelTests : IDisposable
 	{
 		var g = Go(path);
 		Host.Frame();
-		g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Frame();
-		g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+		SceneKit.Press(g, Host.Frame);
 	}
 
 	void Logged(Action run)

@@ -40,14 +40,7 @@ public class StartTests : IDisposable
 	static string Logo() => Host.Find("Boot/Logo").GetComponent<SpriteRenderer>().sprite.name;
 
 	// NGUI's touch, as the player's press command gives it.
-	static void Press(string path)
-	{
-		var g = Host.Find(path);
-		g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-		Host.Frame();
-		g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-		g.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
-	}
+	static void Press(string path) => SceneKit.Press(Host.Find(path), Host.Frame);
 
 	static void Register(string name)
 	{

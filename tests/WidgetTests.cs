@@ -23,13 +23,7 @@ public class WidgetTests
 
 	static void Down(GameObject g, bool down) => g.SendMessage("OnPress", down, Any);
 
-	static void Press(GameObject g)
-	{
-		Down(g, true);
-		Host.Frame();
-		Down(g, false);
-		g.SendMessage("OnClick", null, Any);
-	}
+	static void Press(GameObject g) => SceneKit.Press(g, Host.Frame);
 
 	static void RunUntil(Func<bool> cond)
 	{
