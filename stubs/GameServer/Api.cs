@@ -119,7 +119,7 @@ partial class Store
 				var mail = p.Mails.FirstOrDefault(m => m.Id == Num(f, "mid") && !m.Deleted) ?? throw new Refusal("no such mail");
 				switch (V("action"))
 				{
-					case "Read": case "SetRead": mail.Read = true; break;
+					case "Read": mail.Read = true; break;
 					case "Delete": mail.Deleted = true; break;
 					case "CollectAttachment":
 						var r = (mail.Reward ?? "").Split(',');
