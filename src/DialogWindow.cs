@@ -126,7 +126,10 @@ public class DialogWindow : MonoBehaviour {
 		}
 		window.SetActive(false);
 
-		if(cb != null) {
+		// A line added during the slide-out starts the loop again.
+		if(dialogs.Count > 0)
+			StartCoroutine(dialogLoop());
+		else if(cb != null) {
 			cb(true);
 		}
 	}

@@ -177,6 +177,8 @@ public class ShepherdTutorial : MonoBehaviour
                 DialogWindow.Add(TextLocalization.Language.dialog("A050"));
                 DialogWindow.Add(TextLocalization.Language.dialog("A051"));
                 DialogWindow.Add(TextLocalization.Language.dialog("A052"));
+                SaveData.instance.tutorialStage = 8;
+                SaveData.save();
                 break;
             case 12:
                 DialogWindow.Add(TextLocalization.Language.dialog("A029"));

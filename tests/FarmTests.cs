@@ -442,12 +442,13 @@ public class FarmTests : IDisposable
 	[Fact]
 	public void TheMissionTabReplaysAndQuestLog()
 	{
-		Player();
-		Farm(7, () => { S.currentMission = coin2k; S.missionProgress = 1500; });
+		var p = Player(1);
+		Farm(7, () => { S.currentMission = coin2k; S.missionProgress = 1500; Pet(p[0], 0); });
 		Press("HUD/MissionButton");
 		Assert.Equal("[000000]【Coin mission】\nEarn 2,000 coins selling sheep.\n(1,500/2,000)", Text("Mission/Pages/Quest/Text"));
 		Assert.Equal(new[] { true, true, true, true, false, false, true }, Enum.GetNames<ReplayEnum>().Select(n => On("Mission/Pages/" + (n == "questlog" ? "Quest/" : "Replay/") + n)));
 		Assert.Equal(D("A047"), Talk()[0]);
+		Assert.Equal((null, 8), (O("HUD/MissionButton").GetComponent<TutorialButton>(), S.tutorialStage));
 		Press("Mission/Pages/Quest/questlog");
 		Assert.Equal(D("confirmReplay"), Text("Confirm/Text"));
 		Yes();
@@ -458,7 +459,14 @@ public class FarmTests : IDisposable
 		b.SendMessage("OnDrag", new Vector2(1, 1));
 		b.SendMessage("OnPress", false);
 		Assert.False(On("Confirm"));
-		S.tutorialStage = 21;
+		// Then the farm's start: a lamb keeps the tutorial at stage 8, a grown sheep ends it with a mission.
+		foreach (var (age, after, said) in new[] { (0.2, 8, "A029 A030A"), (2, 21, "A029 A055 A056 A057 A058") })
+		{
+			Farm(S.tutorialStage, () => Pet(p[0], age * ShephardConfig.SheepCfg[p[0].type]["growth"].AsFloat, 50));
+			Assert.Equal(said.Split(' ').Select(k => D(k)), Talk().Take(said.Split(' ').Length));
+			Assert.Equal(after, S.tutorialStage);
+		}
+		Assert.NotEqual(none, S.currentMission);
 		Press("HUD/MissionButton");
 		Press("Mission/ReplayTab");
 		var first = new[] { "A001", "A013", "A017", "A023", "A029", "A048" };
@@ -471,7 +479,7 @@ public class FarmTests : IDisposable
 		}
 		S.currentMission = none;
 		Press("HUD/MissionButton");
-		Assert.Equal((null, "", false, false), (O("HUD/MissionButton").GetComponent<TutorialButton>(), Text("Mission/Pages/Quest/Text"), On("Mission/Pages/Quest/questlog"), On("Dialog")));
+		Assert.Equal(("", false, false), (Text("Mission/Pages/Quest/Text"), On("Mission/Pages/Quest/questlog"), On("Dialog")));
 	}
 
 	[Fact]
@@ -498,15 +506,13 @@ public class FarmTests : IDisposable
 	public void TutorialChecksAtTheFarmsStart()
 	{
 		var p = Player(1);
-		// stage, the lamb's age in its growing times: the stage after and the first lines told
-		foreach (var (stage, age, after, said) in new[] { (4, 0.2, 4, "A029 A030A"), (4, 2, 5, "A029 A030 A031"), (8, 0.2, 8, "A029 A030A"), (8, 2, 21, "A029 A055 A056 A057 A058") })
+		// the lamb's age in its growing times: the stage after and the first lines told
+		foreach (var (age, after, said) in new[] { (0.2, 4, "A029 A030A"), (2, 5, "A029 A030 A031") })
 		{
-			PlayerProfile.PetList[0].status = 0;
-			Farm(stage, () => { S.currentMission = none; Pet(p[0], age * ShephardConfig.SheepCfg[PlayerProfile.PetList[0].type]["growth"].AsFloat, 50); });
+			Farm(4, () => Pet(p[0], age * ShephardConfig.SheepCfg[PlayerProfile.PetList[0].type]["growth"].AsFloat, 50));
 			Assert.Equal(said.Split(' ').Select(k => D(k)), Talk().Take(said.Split(' ').Length));
 			Assert.Equal(after, S.tutorialStage);
 		}
-		Assert.NotEqual(none, S.currentMission);
 	}
 
 	[Fact]
@@ -543,8 +549,13 @@ public class FarmTests : IDisposable
 		Assert.Equal((false, "hi True closed"), (On("Dialog"), string.Join(" ", said)));
 		DialogWindow.RemoveListener(closed);
 		DialogWindow.Add(new Dialog("x", null));
-		Talk();
-		Assert.Equal(2, said.Count);
+		Host.Run(1);
+		Tap();
+		// A line added while the window slides out is shown after it.
+		Host.Run(0.2f);
+		DialogWindow.Add(new Dialog("late", null));
+		Host.Run(1);
+		Assert.Equal(("late", true, 2), (Text("Dialog/Text"), On("Dialog/Stop"), said.Count));
 	}
 
 	// NGUI's drag of g to the world point `to`: pressed, the finger there a second, released.
