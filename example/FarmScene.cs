@@ -82,13 +82,13 @@ public static class FarmScene
 		observe.AddComponent<ObservePanel>();
 		A<FadeIn>(observe, f => { f.fadeInSpeed = 4; f.flyInSpeed = 4; f.flyInOrigin = new Vector3(0, -100, 0); });
 		var sold = Panel("Sold", farm);
-		A<BounceIn>(sold, b => { b.fadeInSpeed = 4; b.BounceInSpeed = 3; b.BounceCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.7f, 1.1f), new Keyframe(1, 1)); });
 		A<SoldPanel>(sold, s =>
 		{
 			s.sheepName = L("Name", sold, "", 0, 150); s.sheepBreed = L("Breed", sold, "", 0, 110); s.priceLabel = L("Price", sold, "", 0, -120);
 			s.sheepSprite = A<SheepSprite>(G("Sheep", sold));
 			s.stars = Enumerable.Range(1, 5).Select(i => W("Star" + i, sold, -150 + 50 * i, -80)).ToArray();
 		});
+		A<BounceIn>(sold, b => { b.fadeInSpeed = 4; b.BounceInSpeed = 3; b.BounceCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.7f, 1.1f), new Keyframe(1, 1)); });
 		var sell = B<SellSheepButton>("Sell", observe, 120, -150, s => s.soldPanel = sold);
 
 		var shop = G("Shop", farm);

@@ -61,6 +61,7 @@ static class Program
 		{
 			if ((go = Host.Find(a[1])) == null) { Console.WriteLine("No object " + a[1]); return true; }
 			if (a[0] != "show" && !go.activeInHierarchy) { Console.WriteLine(a[1] + " is inactive"); return true; }
+			if (a[0] is "press" or "drag" && go.collider is { enabled: false }) { Console.WriteLine(a[1] + " is disabled"); return true; }
 		}
 		switch (a[0])
 		{

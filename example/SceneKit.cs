@@ -33,9 +33,10 @@ public static class SceneKit
 		return c;
 	}
 
-	// NGUI's touch on an object: OnPress(true), a frame, OnPress(false), OnClick.
+	// NGUI's touch on an object: OnPress(true), a frame, OnPress(false), OnClick; none on a disabled collider.
 	public static void Press(GameObject go, Action frame)
 	{
+		if (go.collider is { enabled: false }) return;
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 		frame();
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);

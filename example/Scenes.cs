@@ -77,6 +77,7 @@ public static class Scenes
 		Make<Loading>("Loading", boot, l => (l.loadingLabel = Label("Label", l.gameObject, "Loading...").gameObject).SetActive(false));
 		var init = boot.AddComponent<ShephardInit>();
 		init.logo = Make<SpriteRenderer>("Logo", boot, r => r.sprite = new Sprite { name = "logo" });
+		Make<RandomSheepSprite>("Sheep", boot);
 		init.logoMat = new[] { new Sprite { name = "logo_jp" }, new Sprite { name = "logo_zh" }, new Sprite { name = "logo_en" } };
 		init.offlineAlert = offline;
 		init.normalLogin = normal.gameObject;

@@ -88,6 +88,7 @@ public class ShephardInit : MonoBehaviour
     public static void OfflineStart(string error)
     {
         Loading.Hide();
+        instance.errorLabel.text = error;
         instance.offlineAlert.SetActive(true);
     }
 

@@ -305,26 +305,33 @@ public class FarmTests : IDisposable
 	public void BuyFarmItems()
 	{
 		Player();
-		Farm(3);
+		// The coins the tutorial leaves at stage 3: a lamb (400) and a feed (20) bought. Its vaccine is the page's first item.
+		Ok(c => PlayerProfile.statsQuery(new StatsQuery(StatsAction.spend, "coin", 420), c));
+		Farm(3, () => S.coin = 580);
 		Press("HUD/ItemButton");
-		Assert.Equal(("500", D("doll"), D("buy")), (Text("Shop/Items/Price"), Text("Shop/Items/Description"), Text("Shop/Items/Buy/Label")));
-		Press("Shop/Items/food1");
-		Assert.Equal(("300", D("food1")), (Text("Shop/Items/Price"), Text("Shop/Items/Description")));
+		Assert.Equal(("500", D("vaccine"), D("buy")), (Text("Shop/Items/Price"), Text("Shop/Items/Description"), Text("Shop/Items/Buy/Label")));
 		Send("Shop/Items");
 		Assert.Equal(D("confirmBuy"), Text("Confirm/Text"));
 		Yes();
-		Assert.Equal((700, true, 4, 4.0), (Coin, S.HasItem(FarmItem.food1), S.tutorialStage, Math.Round((S.foodExpire - Now).TotalHours, 2)));
-		Assert.Equal((true, D("food1")), (Host.Find("food(Clone)") != null, AndroidNotificationManager.instance.scheduled.Single().title));
+		Assert.Equal((80, true, 4, true), (Coin, S.HasItem(FarmItem.vaccine), S.tutorialStage, On("World/Vaccine")));
 		Assert.Equal((D("owned"), false), (Text("Shop/Items/Buy/Label"), O("Shop/Items/Buy").collider.enabled));
-		Server("coin", 700);
+		Server("coin", 80);
 		Assert.Equal(D("A027"), Talk()[0]);
-		Press("Shop/Items/food2");
-		Assert.Equal(D("owned"), Text("Shop/Items/Buy/Label"));
-		Press("Shop/Items/vaccine");
+		Press("Shop/Items/food1");
+		Assert.Equal(("300", D("food1")), (Text("Shop/Items/Price"), Text("Shop/Items/Description")));
 		Send("Shop/Items");
 		Yes();
 		// The server refuses what the coins left do not cover.
-		Assert.Equal((false, 700, D("buy")), (On("World/Vaccine"), Coin, Text("Shop/Items/Buy/Label")));
+		Assert.Equal((false, 80, D("buy")), (S.HasItem(FarmItem.food1), Coin, Text("Shop/Items/Buy/Label")));
+		Ok(c => PlayerProfile.statsQuery(new StatsQuery(StatsAction.earn, "coin", 300), c));
+		S.coin += 300;
+		Send("Shop/Items");
+		Yes();
+		Assert.Equal((80, true, 4.0), (Coin, S.HasItem(FarmItem.food1), Math.Round((S.foodExpire - Now).TotalHours, 2)));
+		Assert.Equal((true, D("food1")), (Host.Find("food(Clone)") != null, AndroidNotificationManager.instance.scheduled.Single().title));
+		Press("Shop/Items/food2");
+		Assert.Equal(D("owned"), Text("Shop/Items/Buy/Label"));
+		Server("coin", 80);
 	}
 
 	[Fact]

@@ -26,7 +26,7 @@ public class PanelTests : IDisposable
 
 	static void Defaults()
 	{
-		(SettingData.instance.sfxVolume, SettingData.instance.musicVolume, SettingData.instance.language) = (1, 1, "en");
+		(SettingData.instance.sfxVolume, SettingData.instance.musicVolume, SettingData.instance.language, SettingData.instance.cloudSave) = (1, 1, "en", 1);
 		SoundSettings.updateVolume();
 		Language.loadFromResources("Text/en");
 	}
@@ -279,7 +279,9 @@ public class PanelTests : IDisposable
 		Assert.Equal(1f, sound.value);
 		(sound.value, music.value) = (0.4f, 0.6f);
 		Press("Settings/jp");
-		Assert.Equal((Color.grey, Color.white), (Lang("en"), Lang("jp")));
+		Assert.Equal((Color.grey, Color.white, Color.white), (Lang("en"), Lang("jp"), Lang("Cloud")));
+		Press("Settings/Cloud");
+		Assert.Equal((0, Color.grey), (SettingData.instance.cloudSave, Lang("Cloud")));
 		var json = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Text/jp.json")));
 		string Jp(string key) => json[key];
 		Send("Settings", "applySettings");
@@ -290,7 +292,7 @@ public class PanelTests : IDisposable
 		Press("HUD/RankingButton");
 		Assert.Equal(Jp("sheepSold"), Text("Ranking/sheepSold/Label"));
 		var saved = JSON.Parse(StringCipher.Decrypt(PlayerPrefs.GetString("data")));
-		Assert.Equal(("jp", 0.4f), ((string)saved["lang"], saved["sound"].AsFloat));
+		Assert.Equal(("jp", 0.4f, 0), ((string)saved["lang"], saved["sound"].AsFloat, saved["cloudSave"].AsInt));
 	}
 
 	[Fact]

@@ -138,6 +138,7 @@ public class StartTests : IDisposable
 		Boot();
 		Press("Boot/Login/Facebook");
 		Assert.True(World.Until(() => Active("Boot/OfflineAlert")));
+		Assert.Equal("login:ElbeTix.PlayerProfile.loginFB: Auth failed", Text("Boot/Error"));
 		Assert.False(Active("Boot/Login") || Active("Boot/Loading/Label"));
 		Assert.Null(PlayerProfile.AccessToken);
 	}
