@@ -103,18 +103,19 @@ public static class FarmScene
 
 		var items = Page("Items");
 		var itemBuy = B<ButtonSound>("Buy", items, 0, -150);
-		A<BuyItemTab>(items, t => { t.priceLabel = L("Price", items, "", 0, -90); t.itemDescription = L("Description", items, "", 0, -40); t.buyButton = itemBuy.collider; t.buttonLabel = L("Label", itemBuy.gameObject); });
+		var itemTab = A<BuyItemTab>(items, t => { t.priceLabel = L("Price", items, "", 0, -90); t.itemDescription = L("Description", items, "", 0, -40); t.buyButton = itemBuy.collider; t.buttonLabel = L("Label", itemBuy.gameObject); });
+		A<UIButton>(itemBuy.gameObject, b => b.onClick = itemTab.confirmBuy);
 		var itemButs = Enum.GetValues<FarmItem>().Select((it, i) => B<BuyItemBut>(it.ToString(), items, -350 + 100 * i, 100, b => b.item = it)).ToArray();
 		var coins = Page("Coins");
-		A<BuyCoinTab>(coins, t => { t.gemCost = 10; t.priceLabel = L("Price", coins, "", 0, -90); });
+		var coinTab = A<BuyCoinTab>(coins, t => { t.gemCost = 10; t.priceLabel = L("Price", coins, "", 0, -90); });
 		foreach (var (g, i) in new[] { 10, 50, 100 }.Select((g, i) => (g, i))) B<BuyCoinBut>("Gem" + g, coins, -200 + 200 * i, 50, b => b.gemCost = g);
-		B<ButtonSound>("Buy", coins, 0, -150);
+		A<UIButton>(B<ButtonSound>("Buy", coins, 0, -150).gameObject, b => b.onClick = coinTab.confirmBuy);
 		var gems = Page("Gems");
 		var prices = new[] { "$0.99", "$4.99", "$9.99", "$24.99", "$49.99", "$69.99" };
-		A<BuyGemTab>(gems, t => { t.sku = "shepherd.gem.10"; t.priceLabel = L("Price", gems, prices[0], 0, -90); });
+		var gemTab = A<BuyGemTab>(gems, t => { t.sku = "shepherd.gem.10"; t.priceLabel = L("Price", gems, prices[0], 0, -90); });
 		foreach (var (n, i) in new[] { 10, 60, 120, 300, 600, 850 }.Select((n, i) => (n, i)))
 			B<BuyGemBut>("Gem" + n, gems, -375 + 150 * i, 50, b => { b.sku = "shepherd.gem." + n; b.priceString = prices[i]; });
-		B<ButtonSound>("Buy", gems, 0, -150);
+		A<UIButton>(B<ButtonSound>("Buy", gems, 0, -150).gameObject, b => b.onClick = gemTab.confirmBuy);
 
 		var mission = Panel("Mission", farm);
 		var pages = G("Pages", mission);
@@ -138,8 +139,9 @@ public static class FarmScene
 		var att = G("Attachment", read, 0, -100);
 		var collect = B<UIButton>("Collect", att, 0, -50);
 		collect.gameObject.AddComponent<ButtonSound>();
+		collect.onClick = mp.collectReward;
 		mp.mailController = mc; mp.mailbodyLabel = L("Body", read); mp.attachment = att; mp.attachmentLabel = L("Label", att);
-		mp.collectButton = collect; mp.collectLabel = L("Label", collect.gameObject); mp.delButton = B<ButtonSound>("Delete", read, 100, -180).gameObject; mp.mailBoxPanel = mail;
+		mp.collectButton = collect; mp.collectLabel = L("Label", collect.gameObject); mp.delButton = A<UIButton>(B<ButtonSound>("Delete", read, 100, -180).gameObject, b => b.onClick = mp.deleteMail).gameObject; mp.mailBoxPanel = mail;
 
 		var support = Panel("Support", farm);
 		var chat = A<UITextList>(G("Chat", support), t => t.textLabel = t.gameObject.AddComponent<UILabel>());
@@ -194,7 +196,7 @@ public static class FarmScene
 		ssp.langButtons = new[] { "zh-tw", "jp", "en" }.Select((l, i) => S(B<LanguageButton>(l, set, -150 + 150 * i, 0, b => b.lang = l))).ToArray();
 		B<CloudButton>("Cloud", set, -150, -80);
 		B<ButtonURL>("Rate", set, 0, -80, u => u.URL = "https://play.google.com/store/apps/details?id=com.zalladex.hitsujikaimonogatari");
-		B<ButtonSound>("Apply", set, 150, -180);
+		A<UIButton>(B<ButtonSound>("Apply", set, 150, -180).gameObject, b => b.onClick = ssp.applySettings);
 
 		A<AspectRatioFixer>(hud, f => { f.type = AspectRatioFixer.fixerType.repositionChildren; f.orientation = AspectRatioFixer.orientationType.horizontal; });
 		var fc = A<FarmController>(farm, f => { f.coinLabel = L("Coin", hud, "", -300, 215); f.gemLabel = L("Gem", hud, "", -100, 215); f.levelLabel = L("Level", hud, "", 300, 215); });

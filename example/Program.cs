@@ -93,7 +93,7 @@ static class Program
 			case "type":
 				var input = go.GetComponent<UIInput>();
 				if (input == null) Console.WriteLine("No input on " + a[1]);
-				else input.value = Rest(2);
+				else { input.value = Rest(2); input.Submit(); }
 				break;
 			case "touch":
 				Host.Touch(new Vector2(Screen.width / 2f, Screen.height / 2f));

@@ -112,18 +112,18 @@ public class PanelTests : IDisposable
 		Assert.Equal("From: Support\nSubject: Gift\nDate: " + DateTime.Now.ToString("yyyy-MM-dd") + "\n\nHi", Text("Mail/Read/Body"));
 		Assert.Equal(("Attachments:\nCoins 50", "Collect", true, false), (Text("Mail/Read/Attachment/Label"), Text("Mail/Read/Attachment/Collect/Label"),
 			Go("Mail/Read/Attachment/Collect").GetComponent<Collider>().enabled, Go("Mail/List/Item/New").GetComponent<UILabel>().enabled));
-		Send("Mail/Read", "collectReward");
-		Send("Mail/Read", "collectReward");
+		Press("Mail/Read/Attachment/Collect");
+		Press("Mail/Read/Attachment/Collect");
 		Assert.True(World.Until(() => Text("Mail/Read/Attachment/Collect/Label") == "Collected"));
 		Assert.Equal((1050, 1050, false), ((int)SaveData.instance.coin, ServerCoin(), Go("Mail/Read/Attachment/Collect").GetComponent<Collider>().enabled));
 
 		Press("Mail/List/Item(Clone)");
 		Assert.Equal((false, true), (Go("Mail/Read/Attachment").activeSelf, Go("Mail/Read/Delete").activeSelf));
-		Send("Mail/Read", "deleteMail");
+		Press("Mail/Read/Delete");
 		Assert.Equal("Delete this mail?", Text("Confirm/Text"));
 		Press("Confirm/No");
 		Assert.Equal((false, 2), (Go("Confirm").activeSelf, PlayerProfile.Mail.Length));
-		Send("Mail/Read", "deleteMail");
+		Press("Mail/Read/Delete");
 		Press("Confirm/Yes");
 		Host.Frame();
 		Assert.Equal(("Gift", null, " ", false), (Text("Mail/List/Item/Subject"), Go("Mail/List/Item(Clone)"), Text("Mail/Read/Body"), Go("Mail/Read/Delete").activeSelf));
@@ -277,22 +277,23 @@ public class PanelTests : IDisposable
 		Assert.Equal(1f, MasterAudio.MasterVolumeLevel);
 		Press("HUD/SettingsButton");
 		Assert.Equal(1f, sound.value);
-		(sound.value, music.value) = (0.4f, 0.6f);
+		// A drag across a slider, as NGUI's touch gives it.
+		foreach (var (bar, dx) in new[] { (sound, -50), (music, -25) }) bar.SendMessage("OnDrag", new Vector2(dx, 0));
 		Press("Settings/jp");
 		Assert.Equal((Color.grey, Color.white, Color.white), (Lang("en"), Lang("jp"), Lang("Cloud")));
 		Press("Settings/Cloud");
 		Assert.Equal((0, Color.grey), (SettingData.instance.cloudSave, Lang("Cloud")));
 		var json = JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources/Text/jp.json")));
 		string Jp(string key) => json[key];
-		Send("Settings", "applySettings");
-		Assert.Equal((0.4f, 0.6f, "jp", 0.4f, 0.6f), (SettingData.instance.sfxVolume, SettingData.instance.musicVolume, SettingData.instance.language, MasterAudio.MasterVolumeLevel, MasterAudio.PlaylistMasterVolume));
+		Press("Settings/Apply");
+		Assert.Equal((0.5f, 0.75f, "jp", 0.5f, 0.75f), (SettingData.instance.sfxVolume, SettingData.instance.musicVolume, SettingData.instance.language, MasterAudio.MasterVolumeLevel, MasterAudio.PlaylistMasterVolume));
 		Assert.Equal((Jp("customerService"), "Support"), (Language.text("customerService"), Text("HUD/SupportButton/Label")));
 		Assert.True(World.Until(() => Text("HUD/SupportButton/Label") == Jp("customerService")));
 		Assert.Equal(Jp("ldrboard"), Text("HUD/RankingButton/Label"));
 		Press("HUD/RankingButton");
 		Assert.Equal(Jp("sheepSold"), Text("Ranking/sheepSold/Label"));
 		var saved = JSON.Parse(StringCipher.Decrypt(PlayerPrefs.GetString("data")));
-		Assert.Equal(("jp", 0.4f, 0), ((string)saved["lang"], saved["sound"].AsFloat, saved["cloudSave"].AsInt));
+		Assert.Equal(("jp", 0.5f, 0), ((string)saved["lang"], saved["sound"].AsFloat, saved["cloudSave"].AsInt));
 	}
 
 	[Fact]

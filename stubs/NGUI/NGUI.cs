@@ -36,6 +36,8 @@ public class UIInput : MonoBehaviour
 		get { return mValue; }
 		set { mValue = value ?? ""; if (label != null) label.text = mValue; }
 	}
+	// The player's Enter: OnSubmit to the input's object, as NGUI's input sends it to its receiver.
+	public void Submit() { gameObject.SendMessage("OnSubmit", SendMessageOptions.DontRequireReceiver); }
 }
 
 public class UIPanel : MonoBehaviour
@@ -61,7 +63,15 @@ public class UIProgressBar : MonoBehaviour
 	public float value { get { return mValue; } set { mValue = Mathf.Clamp01(value); } }
 }
 
-public class UISlider : UIProgressBar { }
+public class UISlider : UIProgressBar
+{
+	// A drag across the slider moves its value by the distance over its width (its widget's, else 100).
+	void OnDrag(Vector2 delta)
+	{
+		var w = GetComponent<UIWidget>();
+		value += delta.x / (w != null ? w.width : 100);
+	}
+}
 
 public class UIScrollView : MonoBehaviour
 {
@@ -76,7 +86,12 @@ public class UIButtonColor : MonoBehaviour
 	public void SetState(State s, bool instant) { state = s; }
 }
 
-public class UIButton : UIButtonColor { }
+public class UIButton : UIButtonColor
+{
+	// What the scene wires the button to, called on release as OnClick is.
+	public System.Action onClick;
+	void OnClick() { if (onClick != null) onClick(); }
+}
 
 public static class NGUIText
 {

@@ -327,16 +327,17 @@ namespace UnityEngine
 			if (screenPosition.HasValue) Input.mousePosition = screenPosition.Value;
 		}
 		public static void KeyUp(KeyCode key) => Input.keysUp.Add(key);
-		public static GameObject Find(string path)
+		public static GameObject Find(string path) => Find(Roots.Select(r => r.transform), path.Split('/'), 0)?.gameObject;
+		// The first object of a segment's name that holds the rest of the path; a segment NAME#N takes the N-th of that name (from 1).
+		static Transform Find(IEnumerable<Transform> level, string[] path, int i)
 		{
-			int i = path.IndexOf('/');
-			string first = i < 0 ? path : path.Substring(0, i);
-			foreach (var r in Roots)
-				if (r.name == first)
-				{
-					var t = i < 0 ? r.transform : r.transform.Find(path.Substring(i + 1));
-					if (t != null) return t.gameObject;
-				}
+			string name = path[i];
+			int k = name.LastIndexOf('#'), n = 0;
+			if (k >= 0 && int.TryParse(name.Substring(k + 1), out n)) name = name.Substring(0, k);
+			var named = level.Where(t => t.name == name);
+			if (n > 0) named = named.Skip(n - 1).Take(1);
+			foreach (var t in named)
+				if ((i == path.Length - 1 ? t : Find(t.children, path, i + 1)) is Transform found) return found;
 			return null;
 		}
 		public static List<GameObject> Roots => Engine.objects.Where(g => g.transform.parent is null).ToList();
