@@ -31,14 +31,6 @@ public class FarmTests : IDisposable
 		Assert.DoesNotContain("Exception", Out);
 	}
 
-	static void Ok(Action<ZallaDexProfileCallback> call)
-	{
-		string err = "?";
-		call((e, m) => err = e);
-		Assert.True(World.Until(() => err != "?"));
-		Assert.Null(err);
-	}
-
 	// A player signed in to a game of their own with the server's time and n pets of the cheapest breed, as the boot leaves them.
 	static Pet[] Player(int pets = 0)
 	{
@@ -100,12 +92,7 @@ public class FarmTests : IDisposable
 		Host.Run(8);
 	}
 
-	static void Press(string path)
-	{
-		var g = O(path);
-		Host.Frame();
-		SceneKit.Press(g, Host.Frame);
-	}
+	static void Press(string path) => World.Press(O(path));
 
 	static void Send(string path) => O(path).SendMessage("confirmBuy");
 

@@ -31,23 +31,6 @@ public class PanelTests : IDisposable
 		Language.loadFromResources("Text/en");
 	}
 
-	static void Env(string k, string v) => Environment.SetEnvironmentVariable(k, v);
-
-	static void Ok(Action<ZallaDexProfileCallback> call)
-	{
-		string e = "unset";
-		call((x, m) => e = x);
-		Assert.True(World.Until(() => e != "unset"));
-		Assert.Null(e);
-	}
-
-	static string Post(string path, params string[] kv)
-	{
-		using var http = new HttpClient();
-		var form = new FormUrlEncodedContent(kv.Chunk(2).Select(p => new KeyValuePair<string, string>(p[0], p[1])));
-		return http.PostAsync(World.Url + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-	}
-
 	// A fresh engine and the player nick on a device of its own, logged in by name (or Facebook as fb), past the tutorial.
 	void Login(string nick, string fb = null)
 	{
@@ -83,20 +66,7 @@ public class PanelTests : IDisposable
 	static string[] Lines(string path) => Text(path).Split('\n');
 	static void Send(string path, string m) => Go(path).SendMessage(m, null, SendMessageOptions.RequireReceiver);
 
-	// NGUI's touch as the player's press command gives it, after a frame that starts what a panel just opened holds.
-	static void Press(string path)
-	{
-		var g = Go(path);
-		Host.Frame();
-		SceneKit.Press(g, Host.Frame);
-	}
-
-	void Logged(Action run)
-	{
-		var was = Console.Out;
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(was); }
-	}
+	static void Press(string path) => World.Press(Go(path));
 
 	[Fact]
 	public void MailListsReadsCollectsAndDeletes()
@@ -221,7 +191,7 @@ public class PanelTests : IDisposable
 		Assert.Equal("AA01003(Clone)", Go("Profile/Sheep").transform.GetChild(0).name);
 		const string stats = "Total revenue: 12,345,Sheep sold 7,Today's revenue: 300,Best day: 900";
 		Assert.Null(Go("Profile/Pic").GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
-		Logged(() =>
+		Logged(log, () =>
 		{
 			Press("Profile/Invite");
 			Assert.True(World.Until(() => PlayerProfile.ProfilePic != null));
@@ -301,7 +271,7 @@ public class PanelTests : IDisposable
 		TrophyClass.list = new TrophyClass[TrophyClass.list.Length];
 		Farm();
 		string Unlocked() => string.Concat(TrophyClass.list.Select(t => t.unlocked ? 1 : 0));
-		Logged(() =>
+		Logged(log, () =>
 		{
 			Press("HUD/TrophyButton");
 			Assert.True(World.Until(() => log.ToString().Contains("Google Play achievements")));
@@ -334,7 +304,7 @@ public class PanelTests : IDisposable
 	{
 		World.Fresh();
 		AdsController.init();
-		Logged(() =>
+		Logged(log, () =>
 		{
 			Env("UNITY_OFFLINE", "1");
 			AdsController.prepareBanner();

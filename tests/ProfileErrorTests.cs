@@ -43,7 +43,7 @@ public partial class ProfileTests
 	public void WrongHashRefused()
 	{
 		As("Alice");
-		var answer = Post("/playerInfo.php", "game", game, "accessToken", PlayerProfile.AccessToken, "hash", "0123");
+		var answer = Post("playerInfo.php", "game", game, "accessToken", PlayerProfile.AccessToken, "hash", "0123");
 		Assert.Equal("wrong hash", (string)SimpleJSON.JSON.Parse(answer)["error"]);
 	}
 }

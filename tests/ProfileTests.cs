@@ -7,26 +7,7 @@ using Xunit;
 public partial class ProfileTests : IDisposable
 {
 	readonly string game = "g" + Guid.NewGuid().ToString("N")[..10];
-	string error = "unset", msg;
-	ZallaDexProfileCallback Done => (e, m) => { error = e; msg = m; };
-
-	bool Call(Action start)
-	{
-		error = "unset";
-		start();
-		return World.Until(() => error != "unset");
-	}
-
-	string Ok(Action start)
-	{
-		Assert.True(Call(start));
-		Assert.Null(error);
-		return msg;
-	}
-
 	JSONNode OkJson(Action start) => JSON.Parse(Ok(start));
-
-	static void Env(string k, string v) => Environment.SetEnvironmentVariable(k, v);
 
 	public void Dispose()
 	{
@@ -50,23 +31,9 @@ public partial class ProfileTests : IDisposable
 
 	JSONNode Stats(StatsAction a, string field, int v) => OkJson(() => PlayerProfile.statsQuery(new StatsQuery(a, field, v), Done));
 
-	static string Post(string path, params string[] kv)
-	{
-		using var http = new HttpClient();
-		var form = new FormUrlEncodedContent(kv.Chunk(2).Select(p => new KeyValuePair<string, string>(p[0], p[1])));
-		return http.PostAsync(World.Url + path, form).Result.Content.ReadAsStringAsync().Result;
-	}
-
 	static JSONNode Resource(string path) => JSON.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", path)));
 
 	readonly StringWriter log = new();
-
-	void Logged(Action run)
-	{
-		var old = Console.Out;
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(old); }
-	}
 
 	[Fact]
 	public void LoginAndPlayerInfo()
@@ -121,7 +88,7 @@ public partial class ProfileTests : IDisposable
 	public void Mail()
 	{
 		As("Alice");
-		Post("/admin/mail", "player", Info().pid, "game", game, "title", "Gift", "message", "Hi", "rewardType", "0", "reward", "coin", "amount", "50");
+		Post("admin/mail", "player", Info().pid, "game", game, "title", "Gift", "message", "Hi", "rewardType", "0", "reward", "coin", "amount", "50");
 		Ok(() => PlayerProfile.getMail(Done));
 		var m = Assert.Single(PlayerProfile.Mail);
 		Assert.Equal(("Support", "Gift", "Hi", false, false), (m.sender, m.subject, m.message, m.isRead, m.isCollected));
@@ -211,9 +178,9 @@ public partial class ProfileTests : IDisposable
 	public void ExtraLevels()
 	{
 		As("Alice");
-		Post("/admin/level", "game", game, "id", "L1", "data", "{\"map\":[1,2]}", "hours", "2");
-		Post("/admin/level", "game", game, "id", "L2", "data", "plain", "hours", "1");
-		Post("/admin/level", "game", game, "id", "L0", "data", "{}", "hours", "0");
+		Post("admin/level", "game", game, "id", "L1", "data", "{\"map\":[1,2]}", "hours", "2");
+		Post("admin/level", "game", game, "id", "L2", "data", "plain", "hours", "1");
+		Post("admin/level", "game", game, "id", "L0", "data", "{}", "hours", "0");
 		Loot("L1", 10);
 		Ok(() => PlayerProfile.getExtraLevel(1, Done));
 		Assert.Equal(new[] { ("L1", "{\"map\":[1,2]}", 1), ("L2", "\"plain\"", 0) }, PlayerProfile.ExtraLevel.Select(l => (l.levelID, l.levelData, l.taken)));
@@ -285,7 +252,7 @@ public partial class ProfileTests : IDisposable
 		Assert.True(World.Until(() => PlayerProfile.AccessToken != token && PlayerProfile.ProfilePic != null));
 		string err = "unset";
 		string[] to = null;
-		Logged(() =>
+		Logged(log, () =>
 		{
 			PlayerProfile.shareToFB("http://farm", "Farm", "cap", "desc", "http://pic");
 			PlayerProfile.shareToGoogle("Farm", "desc", "http://graph.facebook.com/fb-a/picture?width=64");

@@ -23,8 +23,6 @@ public class StartTests : IDisposable
 		for (int i = 0; i < Vars.Length; i++) Env(Vars[i], old[i]);
 	}
 
-	static void Env(string k, string v) => Environment.SetEnvironmentVariable(k, v);
-
 	// Scene 0 as the player loads it, until the server time has come.
 	static void Boot()
 	{
@@ -39,9 +37,6 @@ public class StartTests : IDisposable
 
 	static string Logo() => Host.Find("Boot/Logo").GetComponent<SpriteRenderer>().sprite.name;
 
-	// NGUI's touch, as the player's press command gives it.
-	static void Press(string path) => SceneKit.Press(Host.Find(path), Host.Frame);
-
 	static void Register(string name)
 	{
 		Press("Boot/Login/Name");
@@ -50,14 +45,6 @@ public class StartTests : IDisposable
 	}
 
 	static void Scene(string root) => Assert.True(World.Until(() => Host.Find(root) != null && Host.Find("Boot") == null));
-
-	static void Server(Action<ZallaDexProfileCallback> call)
-	{
-		string error = "unset";
-		call((e, m) => error = e);
-		Assert.True(World.Until(() => error != "unset"));
-		Assert.Null(error);
-	}
 
 	[Theory]
 	[InlineData("en_US.UTF-8", "Fluffy Sheep", "logo")]
@@ -104,13 +91,13 @@ public class StartTests : IDisposable
 		SaveData.save();
 		var local = PlayerPrefs.GetString("data");
 		// Played elsewhere: a sheep bought and the tutorial under way, in the cloud save.
-		Server(cb => PlayerProfile.login("Dan", "en", cb));
-		Server(cb => PlayerProfile.drawPet(1, "coin", 300, 1, cb));
+		Ok(cb => PlayerProfile.login("Dan", "en", cb));
+		Ok(cb => PlayerProfile.drawPet(1, "coin", 300, 1, cb));
 		SaveData.instance.tutorialStage = 3;
 		SaveData.save();
 		var cloud = SimpleJSON.JSON.Parse(StringCipher.Decrypt(PlayerPrefs.GetString("data")));
 		if (tampered) cloud["hash"] = "0";
-		Server(cb => PlayerProfile.uploadSave(cloud.ToString(), cb));
+		Ok(cb => PlayerProfile.uploadSave(cloud.ToString(), cb));
 		PlayerPrefs.SetString("data", local);
 		World.Restart();
 		Boot();

@@ -23,8 +23,6 @@ public class WidgetTests
 
 	static void Down(GameObject g, bool down) => g.SendMessage("OnPress", down, Any);
 
-	static void Press(GameObject g) => SceneKit.Press(g, Host.Frame);
-
 	static void RunUntil(Func<bool> cond)
 	{
 		for (int i = 0; i < 300 && !cond(); i++) Host.Run(1 / 30f);
@@ -359,9 +357,7 @@ public class WidgetTests
 		With<ButtonURL>(link, b => b.URL = "https://example.com/farm");
 		Host.Frame();
 		var log = new StringWriter();
-		var old = Console.Out;
-		Console.SetOut(log);
-		try
+		Logged(log, () =>
 		{
 			Down(sound, true);
 			Down(link, true);
@@ -373,8 +369,7 @@ public class WidgetTests
 			Down(link, false);
 			Assert.Contains("OpenURL: https://example.com/farm", log.ToString());
 			Assert.Equal(Color.white, s.color);
-		}
-		finally { Console.SetOut(old); }
+		});
 	}
 
 	[Fact]

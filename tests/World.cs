@@ -1,6 +1,9 @@
+// World's helpers are in scope in every test file.
+global using static World;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using ElbeTix;
 using UnityEngine;
 using Xunit;
 
@@ -63,4 +66,51 @@ public static class World
 		}
 		return true;
 	}
+
+	// The answer to the last backend call given Done; Call waits for it, Ok asserts it has no error and gives its message.
+	public static string error, msg;
+	public static ZallaDexProfileCallback Done => (e, m) => { error = e; msg = m; };
+
+	public static bool Call(Action start)
+	{
+		error = "unset";
+		start();
+		return Until(() => error != "unset");
+	}
+
+	public static string Ok(Action start)
+	{
+		Assert.True(Call(start));
+		Assert.Null(error);
+		return msg;
+	}
+
+	public static string Ok(Action<ZallaDexProfileCallback> call) => Ok(() => call(Done));
+
+	public static void Env(string k, string v) => Environment.SetEnvironmentVariable(k, v);
+
+	// A form posted straight to the backend stand-in, as its admin pages or another player's device would.
+	public static string Post(string path, params string[] kv)
+	{
+		using var http = new HttpClient();
+		var form = new FormUrlEncodedContent(kv.Chunk(2).Select(p => new KeyValuePair<string, string>(p[0], p[1])));
+		return http.PostAsync(Url + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
+	}
+
+	// Runs run with what the game prints going to log.
+	public static void Logged(TextWriter log, Action run)
+	{
+		var was = Console.Out;
+		Console.SetOut(log);
+		try { run(); } finally { Console.SetOut(was); }
+	}
+
+	// NGUI's touch as the player's press command gives it, after a frame that starts what was just opened.
+	public static void Press(GameObject g)
+	{
+		Host.Frame();
+		SceneKit.Press(g, Host.Frame);
+	}
+
+	public static void Press(string path) => Press(Host.Find(path));
 }
