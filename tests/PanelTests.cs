@@ -85,6 +85,8 @@ public class PanelTests : IDisposable
 		Send("Mail/Read", "collectReward");
 		Send("Mail/Read", "collectReward");
 		Assert.True(World.Until(() => Text("Mail/Read/Attachment/Collect/Label") == "Collected"));
+		// Opened again, it shows as collected.
+		Press("Mail/List/Item");
 		Assert.Equal((1050, 1050, false), ((int)SaveData.instance.coin, ServerCoin(), Go("Mail/Read/Attachment/Collect").GetComponent<Collider>().enabled));
 
 		Press("Mail/List/Item(Clone)");

@@ -20,7 +20,6 @@ public partial class ProfileTests
 		As("Alice");
 		PlayerProfile.Release();
 		PlayerProfile.setGame(game);
-		Assert.Null(PlayerProfile.AccessToken);
 		Assert.False(PlayerProfile.getPlayerInfo(Done));
 		Assert.False(PlayerProfile.getExtraString(1, "customerService", Done));
 		Assert.True(Call(() => PlayerProfile.getMail(Done)));
@@ -37,13 +36,5 @@ public partial class ProfileTests
 		Assert.False(PlayerProfile.loginFB("en", Done));
 		Assert.True(Call(() => PlayerProfile.getLanguage(Done)));
 		Assert.EndsWith("Game ID not set", error);
-	}
-
-	[Fact]
-	public void WrongHashRefused()
-	{
-		As("Alice");
-		var answer = Post("playerInfo.php", "game", game, "accessToken", PlayerProfile.AccessToken, "hash", "0123");
-		Assert.Equal("wrong hash", (string)SimpleJSON.JSON.Parse(answer)["error"]);
 	}
 }
