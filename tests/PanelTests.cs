@@ -230,6 +230,11 @@ public class PanelTests : IDisposable
 		Press("Gallery/Star3");
 		Assert.Equal("AA03001:colour AA03002:black AA03003:black -", Shown());
 		Assert.Equal(("tab_on", "tab_off"), (Go("Gallery/Star3").GetComponent<UISprite>().spriteName, Go("Gallery/Star1").GetComponent<UISprite>().spriteName));
+		// A star's tab scrolls the list back to its start.
+		var list = Go("Gallery/List").GetComponent<UIPanel>();
+		list.clipOffset = new Vector2(0, -40);
+		Press("Gallery/Star1");
+		Assert.Equal((0f, -40f), (list.clipOffset.y, list.transform.localPosition.y));
 	}
 
 	[Fact]

@@ -107,29 +107,6 @@ public class WidgetTests
 	}
 
 	[Fact]
-	public void ControllerTabShowsItsStarInTheGallery()
-	{
-		World.Fresh();
-		string one = ShephardConfig.BreedList[0][0], two = ShephardConfig.BreedList[1][0];
-		SheepPrefab(one);
-		SheepPrefab(two);
-		var gallery = Obj("Gallery", null, false);
-		var view = With<UIPanel>(Obj("View", gallery), p => p.clipOffset = new Vector2(0, -40));
-		var cell = Obj("Cell", view.gameObject);
-		cell.AddComponent<UISprite>();
-		cell.AddComponent<SheepSprite>();
-		With<GalleryPanel>(gallery, g => { g.myPanel = view; g.sheeps = new[] { cell.AddComponent<GallerySheep>() }; });
-		gallery.SetActive(true);
-		Host.Run(0.5f);
-		Assert.Equal(one + "(Clone)", Assert.Single(Kids(cell)).name);
-		var tab = With<ButtonRadioSwitchPanel>(Obj("Star2"), r => { r.type = ButtonRadioSwitchPanel.RadioSwitchType.Controller; r.myTab = gallery; r.ctrlrIdx = 1; r.mySprite = r.gameObject.AddComponent<UISprite>(); r.siblings = new ButtonRadioSwitchPanel[0]; });
-		Host.Frame();
-		Press(tab.gameObject);
-		Assert.Equal(two + "(Clone)", Assert.Single(Kids(cell)).name);
-		Assert.Equal((0f, -40f), (view.clipOffset.y, view.transform.localPosition.y));
-	}
-
-	[Fact]
 	public void FadeInFadesAndFliesIn()
 	{
 		World.Fresh();
