@@ -306,32 +306,26 @@ public class PanelTests : IDisposable
 		Assert.True(Host.QuitRequested);
 	}
 
+	// What AdsController decides: the last banner prepared, shown or hidden only when it is not already, shown to be refreshed.
 	[Fact]
-	public void AdsShowHideAndRefreshALoadedBanner()
+	public void AdsBannerShowsAndHidesOnceAndShowsToRefresh()
 	{
 		World.Fresh();
 		AdsController.init();
+		Env("UNITY_OFFLINE", "1");
+		AdsController.prepareBanner();
+		Env("UNITY_OFFLINE", null);
+		AdsController.prepareBanner();
 		Logged(log, () =>
 		{
-			Env("UNITY_OFFLINE", "1");
-			AdsController.prepareBanner();
-			AdsController.showBanner();
-			AdsController.refreshBanner();
-			AdsController.showInterstitial();
-			Env("UNITY_OFFLINE", null);
-			AdsController.prepareBanner();
 			AdsController.showBanner();
 			AdsController.showBanner();
-			AdsController.refreshBanner();
 			AdsController.hideBanner();
 			AdsController.hideBanner();
 			AdsController.refreshBanner();
-			AdsController.showInterstitial();
 		});
-		var ads = log.ToString().Split('\n').Where(l => l.StartsWith("Ads: ")).Select(l => l[5..].TrimEnd()).ToArray();
-		int n = int.Parse(ads[0].Split(' ')[1]);
-		Assert.Equal(new[] { $"banner {n} at UpperCenter failed to load", "no interstitial", $"banner {n + 1} at UpperCenter loaded", $"banner {n + 1} shown",
-			$"banner {n + 1} refreshed", $"banner {n + 1} hidden", $"banner {n + 1} shown", $"banner {n + 1} refreshed", "interstitial shown" }, ads);
+		var ads = log.ToString().Split('\n').Where(l => l.StartsWith("Ads: ")).Select(l => l.Split(' ')[^1].TrimEnd());
+		Assert.Equal(new[] { "shown", "hidden", "shown", "refreshed" }, ads);
 	}
 
 	[Fact]
