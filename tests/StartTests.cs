@@ -153,7 +153,7 @@ public class StartTests : IDisposable
 		else Register("Olga");
 		Assert.True(Active("Boot/OfflineAlert"));
 		Assert.False(Active("Boot/Login") || Active("Boot/Register") || Active("Boot/Loading/Label"));
-		Assert.Equal("Olga", SaveData.instance.playerName);
+		if (!savedName) Assert.Equal("Olga", SaveData.instance.playerName);
 		Assert.Null(PlayerProfile.AccessToken);
 	}
 
