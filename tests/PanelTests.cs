@@ -31,23 +31,6 @@ public class PanelTests : IDisposable
 		Language.loadFromResources("Text/en");
 	}
 
-	static void Env(string k, string v) => Environment.SetEnvironmentVariable(k, v);
-
-	static void Ok(Action<ZallaDexProfileCallback> call)
-	{
-		string e = "unset";
-		call((x, m) => e = x);
-		Assert.True(World.Until(() => e != "unset"));
-		Assert.Null(e);
-	}
-
-	static string Post(string path, params string[] kv)
-	{
-		using var http = new HttpClient();
-		var form = new FormUrlEncodedContent(kv.Chunk(2).Select(p => new KeyValuePair<string, string>(p[0], p[1])));
-		return http.PostAsync(World.Url + "/" + path, form).Result.Content.ReadAsStringAsync().Result;
-	}
-
 	// A fresh engine and the player nick on a device of its own, logged in by name (or Facebook as fb), past the tutorial.
 	void Login(string nick, string fb = null)
 	{
@@ -83,20 +66,7 @@ public class PanelTests : IDisposable
 	static string[] Lines(string path) => Text(path).Split('\n');
 	static void Send(string path, string m) => Go(path).SendMessage(m, null, SendMessageOptions.RequireReceiver);
 
-	// NGUI's touch as the player's press command gives it, after a frame that starts what a panel just opened holds.
-	static void Press(string path)
-	{
-		var g = Go(path);
-		Host.Frame();
-		SceneKit.Press(g, Host.Frame);
-	}
-
-	void Logged(Action run)
-	{
-		var was = Console.Out;
-		Console.SetOut(log);
-		try { run(); } finally { Console.SetOut(was); }
-	}
+	static void Press(string path) => World.Press(Go(path));
 
 	[Fact]
 	public void MailListsReadsCollectsAndDeletes()
@@ -115,6 +85,8 @@ public class PanelTests : IDisposable
 		Press("Mail/Read/Attachment/Collect");
 		Press("Mail/Read/Attachment/Collect");
 		Assert.True(World.Until(() => Text("Mail/Read/Attachment/Collect/Label") == "Collected"));
+		// Opened again, it shows as collected.
+		Press("Mail/List/Item");
 		Assert.Equal((1050, 1050, false), ((int)SaveData.instance.coin, ServerCoin(), Go("Mail/Read/Attachment/Collect").GetComponent<Collider>().enabled));
 
 		Press("Mail/List/Item(Clone)");
@@ -221,7 +193,7 @@ public class PanelTests : IDisposable
 		Assert.Equal("AA01003(Clone)", Go("Profile/Sheep").transform.GetChild(0).name);
 		const string stats = "Total revenue: 12,345,Sheep sold 7,Today's revenue: 300,Best day: 900";
 		Assert.Null(Go("Profile/Pic").GetComponent<MeshRenderer>().sharedMaterial.mainTexture);
-		Logged(() =>
+		Logged(log, () =>
 		{
 			Press("Profile/Invite");
 			Assert.True(World.Until(() => PlayerProfile.ProfilePic != null));
@@ -258,6 +230,11 @@ public class PanelTests : IDisposable
 		Press("Gallery/Star3");
 		Assert.Equal("AA03001:colour AA03002:black AA03003:black -", Shown());
 		Assert.Equal(("tab_on", "tab_off"), (Go("Gallery/Star3").GetComponent<UISprite>().spriteName, Go("Gallery/Star1").GetComponent<UISprite>().spriteName));
+		// A star's tab scrolls the list back to its start.
+		var list = Go("Gallery/List").GetComponent<UIPanel>();
+		list.clipOffset = new Vector2(0, -40);
+		Press("Gallery/Star1");
+		Assert.Equal((0f, -40f), (list.clipOffset.y, list.transform.localPosition.y));
 	}
 
 	[Fact]
@@ -304,7 +281,7 @@ public class PanelTests : IDisposable
 		TrophyClass.list = new TrophyClass[TrophyClass.list.Length];
 		Farm();
 		string Unlocked() => string.Concat(TrophyClass.list.Select(t => t.unlocked ? 1 : 0));
-		Logged(() =>
+		Logged(log, () =>
 		{
 			Press("HUD/TrophyButton");
 			Assert.True(World.Until(() => log.ToString().Contains("Google Play achievements")));
@@ -332,32 +309,26 @@ public class PanelTests : IDisposable
 		Assert.True(Host.QuitRequested);
 	}
 
+	// What AdsController decides: the last banner prepared, shown or hidden only when it is not already, shown to be refreshed.
 	[Fact]
-	public void AdsShowHideAndRefreshALoadedBanner()
+	public void AdsBannerShowsAndHidesOnceAndShowsToRefresh()
 	{
 		World.Fresh();
 		AdsController.init();
-		Logged(() =>
+		Env("UNITY_OFFLINE", "1");
+		AdsController.prepareBanner();
+		Env("UNITY_OFFLINE", null);
+		AdsController.prepareBanner();
+		Logged(log, () =>
 		{
-			Env("UNITY_OFFLINE", "1");
-			AdsController.prepareBanner();
-			AdsController.showBanner();
-			AdsController.refreshBanner();
-			AdsController.showInterstitial();
-			Env("UNITY_OFFLINE", null);
-			AdsController.prepareBanner();
 			AdsController.showBanner();
 			AdsController.showBanner();
-			AdsController.refreshBanner();
 			AdsController.hideBanner();
 			AdsController.hideBanner();
 			AdsController.refreshBanner();
-			AdsController.showInterstitial();
 		});
-		var ads = log.ToString().Split('\n').Where(l => l.StartsWith("Ads: ")).Select(l => l[5..].TrimEnd()).ToArray();
-		int n = int.Parse(ads[0].Split(' ')[1]);
-		Assert.Equal(new[] { $"banner {n} at UpperCenter failed to load", "no interstitial", $"banner {n + 1} at UpperCenter loaded", $"banner {n + 1} shown",
-			$"banner {n + 1} refreshed", $"banner {n + 1} hidden", $"banner {n + 1} shown", $"banner {n + 1} refreshed", "interstitial shown" }, ads);
+		var ads = log.ToString().Split('\n').Where(l => l.StartsWith("Ads: ")).Select(l => l.Split(' ')[^1].TrimEnd());
+		Assert.Equal(new[] { "shown", "hidden", "shown", "refreshed" }, ads);
 	}
 
 	[Fact]

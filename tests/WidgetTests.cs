@@ -23,8 +23,6 @@ public class WidgetTests
 
 	static void Down(GameObject g, bool down) => g.SendMessage("OnPress", down, Any);
 
-	static void Press(GameObject g) => SceneKit.Press(g, Host.Frame);
-
 	static void RunUntil(Func<bool> cond)
 	{
 		for (int i = 0; i < 300 && !cond(); i++) Host.Run(1 / 30f);
@@ -106,29 +104,6 @@ public class WidgetTests
 		other.SetActive(true);
 		holder.SetActive(true);
 		Assert.Equal((true, true), (first.activeSelf, other.activeSelf));
-	}
-
-	[Fact]
-	public void ControllerTabShowsItsStarInTheGallery()
-	{
-		World.Fresh();
-		string one = ShephardConfig.BreedList[0][0], two = ShephardConfig.BreedList[1][0];
-		SheepPrefab(one);
-		SheepPrefab(two);
-		var gallery = Obj("Gallery", null, false);
-		var view = With<UIPanel>(Obj("View", gallery), p => p.clipOffset = new Vector2(0, -40));
-		var cell = Obj("Cell", view.gameObject);
-		cell.AddComponent<UISprite>();
-		cell.AddComponent<SheepSprite>();
-		With<GalleryPanel>(gallery, g => { g.myPanel = view; g.sheeps = new[] { cell.AddComponent<GallerySheep>() }; });
-		gallery.SetActive(true);
-		Host.Run(0.5f);
-		Assert.Equal(one + "(Clone)", Assert.Single(Kids(cell)).name);
-		var tab = With<ButtonRadioSwitchPanel>(Obj("Star2"), r => { r.type = ButtonRadioSwitchPanel.RadioSwitchType.Controller; r.myTab = gallery; r.ctrlrIdx = 1; r.mySprite = r.gameObject.AddComponent<UISprite>(); r.siblings = new ButtonRadioSwitchPanel[0]; });
-		Host.Frame();
-		Press(tab.gameObject);
-		Assert.Equal(two + "(Clone)", Assert.Single(Kids(cell)).name);
-		Assert.Equal((0f, -40f), (view.clipOffset.y, view.transform.localPosition.y));
 	}
 
 	[Fact]
@@ -359,9 +334,7 @@ public class WidgetTests
 		With<ButtonURL>(link, b => b.URL = "https://example.com/farm");
 		Host.Frame();
 		var log = new StringWriter();
-		var old = Console.Out;
-		Console.SetOut(log);
-		try
+		Logged(log, () =>
 		{
 			Down(sound, true);
 			Down(link, true);
@@ -373,8 +346,7 @@ public class WidgetTests
 			Down(link, false);
 			Assert.Contains("OpenURL: https://example.com/farm", log.ToString());
 			Assert.Equal(Color.white, s.color);
-		}
-		finally { Console.SetOut(old); }
+		});
 	}
 
 	[Fact]
