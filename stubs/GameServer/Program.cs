@@ -1,7 +1,7 @@
 // Stands in for the game's backend: a Kestrel app that answers PlayerProfile's .php calls (reached through http_proxy,
 // so only the path's last segment counts), Facebook's profile pictures, and admin forms that send mail to a player
 // (/admin/mail) and open extra levels (/admin/level).
-// Start: dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:PORT [--data DIR] [--game ID]
+// Start: dotnet run --project stubs/GameServer -- --urls http://127.0.0.1:PORT [--data DIR] [--game ID] [--state FILE]
 using System.Net;
 using System.Text.Json.Nodes;
 using GameServer;
@@ -10,7 +10,8 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
 var app = builder.Build();
 var store = new Store(app.Configuration["data"] ?? Environment.GetEnvironmentVariable("GAME_DATA"), app.Environment.ContentRootPath,
-	app.Configuration["game"] ?? Environment.GetEnvironmentVariable("GAME_ID"));
+	app.Configuration["game"] ?? Environment.GetEnvironmentVariable("GAME_ID"),
+	app.Configuration["state"] ?? Environment.GetEnvironmentVariable("GAME_STATE"));
 app.Lifetime.ApplicationStarted.Register(() => Console.WriteLine("GameServer listening on " + string.Join(", ", app.Urls)));
 
 app.Run(async ctx =>
@@ -24,6 +25,7 @@ app.Run(async ctx =>
 	if (last.EndsWith(".php", StringComparison.OrdinalIgnoreCase))
 	{
 		var (body, json) = store.Answer(last[..^4], f);
+		store.Keep();
 		Console.WriteLine($"{last}: {(body.StartsWith("{\"error\"") || body.StartsWith("error:") ? body : "ok")}");
 		ctx.Response.ContentType = json ? "application/json; charset=utf-8" : "text/plain; charset=utf-8";
 		await ctx.Response.WriteAsync(body);
@@ -42,6 +44,7 @@ app.Run(async ctx =>
 			return;
 		}
 		var (code, answer) = last == "level" ? store.AdminLevel(f) : store.AdminMail(f);
+		store.Keep();
 		ctx.Response.StatusCode = code;
 		ctx.Response.ContentType = "application/json; charset=utf-8";
 		await ctx.Response.WriteAsync(answer);

@@ -1,8 +1,11 @@
-// Stands in for the game's backend: the players, their stats, pets, mail and history, kept in memory, and the game's data files.
+// Stands in for the game's backend: the players, their stats, pets, mail and history, kept in memory (and in a state file
+// when given one), and the game's data files.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 
 namespace GameServer;
 
@@ -14,7 +17,9 @@ class Mail { public int Id, SenderId; public string Sender, Subject, Message, Re
 
 class Player
 {
-	public string Game, Pid, Nick, Fb = "", Google = "", Device, Lang = "en", Token, Save = "";
+	public string Game, Pid, Nick, Fb = "", Google = "", Device, Lang = "en", Save = "";
+	// Access tokens are not kept: each start of the game logs in again.
+	[JsonIgnore] public string Token;
 	public Dictionary<string, int> Stats = new() { ["xp"] = 0, ["coin"] = 1000, ["gem"] = 10, ["tickC"] = 0, ["tickG"] = 0 };
 	public HashSet<string> FbFriends = [], GFriends = [];
 	public List<Pet> Pets = [];
@@ -39,12 +44,31 @@ partial class Store
 	readonly List<Player> players = [];
 	readonly List<(string game, string id, JsonNode data, DateTime until)> levels = [];
 	readonly Dictionary<string, Player> tokens = [];
-	readonly string data, contentRoot, onlyGame;
+	readonly string data, contentRoot, onlyGame, state;
 	int nextPet = 1, nextMail = 1;
+	string kept;
 
-	public Store(string data, string contentRoot, string onlyGame)
+	record State(List<Player> Players, List<(string game, string id, JsonNode data, DateTime until)> Levels, int NextPet, int NextMail);
+
+	static readonly JsonSerializerOptions StateJson = new() { IncludeFields = true, IgnoreReadOnlyProperties = true };
+
+	public Store(string data, string contentRoot, string onlyGame, string state)
 	{
-		this.data = data; this.contentRoot = contentRoot; this.onlyGame = onlyGame;
+		this.data = data; this.contentRoot = contentRoot; this.onlyGame = onlyGame; this.state = state;
+		if (string.IsNullOrEmpty(state) || !File.Exists(state)) return;
+		var s = JsonSerializer.Deserialize<State>(kept = File.ReadAllText(state), StateJson);
+		players.AddRange(s.Players); levels.AddRange(s.Levels); nextPet = s.NextPet; nextMail = s.NextMail;
+	}
+
+	// Writes the state file, when there is one, if the state differs from what was last read or written.
+	public void Keep()
+	{
+		if (string.IsNullOrEmpty(state)) return;
+		lock (this)
+		{
+			var s = JsonSerializer.Serialize(new State(players, levels, nextPet, nextMail), StateJson);
+			if (s != kept) File.WriteAllText(state, kept = s);
+		}
 	}
 
 	// Level L spans xp 5L(L-1) up to 5L(L+1).
