@@ -49,6 +49,8 @@ public partial class ProfileTests
 			Assert.Equal(600, Stat("coin"));
 			Ok(() => PlayerProfile.petQuery(new PetQuery(PetAction.list), Done));
 			Assert.Equal((pet.id, pet.type), (Assert.Single(PlayerProfile.PetList).id, PlayerProfile.PetList[0].type));
+			Assert.True(Call(() => PlayerProfile.getExtraString(1, "noSuchString", Done)));
+			Assert.Equal(("error: no string noSuchString", null), (error, msg));
 		}
 		finally
 		{

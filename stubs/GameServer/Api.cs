@@ -49,7 +49,7 @@ partial class Store
 					return (new JsonObject { ["accessToken"] = n.Token, ["pid"] = n.Pid }.ToJsonString(Json), true);
 				}
 				var p = ByToken(f["game"], f.GetValueOrDefault("accessToken"));
-				if (name == "extraString") return (Text(p.Lang, f.GetValueOrDefault("name") ?? ""), false);
+				if (name == "extraString") return (Text(p.Lang, f.GetValueOrDefault("name") ?? "") ?? throw new Refusal("no string " + f.GetValueOrDefault("name")), false);
 				return (Call(name, p, f).ToJsonString(Json), true);
 			}
 			catch (Refusal e)
@@ -139,7 +139,7 @@ partial class Store
 				// A question after an answer (or the first) opens a thread, which gets the support desk's auto reply.
 				bool open = p.Qna.Count == 0 || p.Qna[^1].qna == 1;
 				p.Qna.Add((0, msg, DateTime.Now));
-				if (open) p.Qna.Add((1, Text(p.Lang, "bugreportAutoReply"), DateTime.Now));
+				if (open) p.Qna.Add((1, Text(p.Lang, "bugreportAutoReply") ?? "bugreportAutoReply", DateTime.Now));
 				return new() { ["status"] = "sent", ["count"] = p.Qna.Count };
 			case "gamelog":
 				p.Logs.Add(V("key") + ": " + V("log"));

@@ -108,7 +108,7 @@ partial class Store
 	{
 		foreach (var l in new[] { lang, "en" })
 			try { if (JsonNode.Parse(LanguageFile(l) ?? "{}")?[key] is JsonNode n) return n.ToString(); } catch { }
-		return key;
+		return null;
 	}
 
 	public static int Int(JsonNode n) => double.TryParse(n?.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? (int)d : 0;
