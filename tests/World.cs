@@ -19,18 +19,23 @@ public static class World
 	{
 		Data = Path.Combine(Path.GetTempPath(), "program-tests-" + Environment.ProcessId);
 		Environment.SetEnvironmentVariable("UNITY_DATA", Data);
+		Environment.SetEnvironmentVariable("http_proxy", Url = Backend());
+	}
+
+	// A backend stand-in started in-process on a free loopback port with the given settings; its address.
+	public static string Backend(params string[] settings)
+	{
 		var l = new TcpListener(IPAddress.Loopback, 0);
 		l.Start();
-		Url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
+		var url = "http://127.0.0.1:" + ((IPEndPoint)l.LocalEndpoint).Port;
 		l.Stop();
-		Environment.SetEnvironmentVariable("http_proxy", Url);
 		var main = Assembly.Load("GameServer").EntryPoint;
-		var args = new[] { "--urls", Url, "--data", Path.Combine(AppContext.BaseDirectory, "Resources") };
+		var args = new[] { "--urls", url, "--data", Path.Combine(AppContext.BaseDirectory, "Resources") }.Concat(settings).ToArray();
 		new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true }.Start();
-		using var http = new HttpClient();
+		using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
 		for (int i = 0; i < 200; i++)
 		{
-			try { http.GetAsync(Url + "/serverTime.php").Result.EnsureSuccessStatusCode(); return; }
+			try { http.GetAsync(url + "/serverTime.php").Result.EnsureSuccessStatusCode(); return url; }
 			catch { Thread.Sleep(50); }
 		}
 		throw new Exception("GameServer did not start");

@@ -145,13 +145,18 @@ namespace UnityEngine
 
 	public class WWW : IDisposable
 	{
-		static readonly HttpClient client = MakeClient();
-		static HttpClient MakeClient()
+		// One client for each http_proxy setting, taken as it is when a request starts.
+		static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
+		static HttpClient Client()
 		{
-			var h = new HttpClientHandler { UseProxy = true };
-			var p = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY");
-			if (!string.IsNullOrEmpty(p)) h.Proxy = new WebProxy(p.Contains("://") ? p : "http://" + p);
-			return new HttpClient(h);
+			var p = Environment.GetEnvironmentVariable("http_proxy") ?? Environment.GetEnvironmentVariable("HTTP_PROXY") ?? "";
+			lock (clients)
+			{
+				if (clients.TryGetValue(p, out var c)) return c;
+				var h = new HttpClientHandler { UseProxy = true };
+				if (p.Length > 0) h.Proxy = new WebProxy(p.Contains("://") ? p : "http://" + p);
+				return clients[p] = new HttpClient(h);
+			}
 		}
 		readonly CancellationTokenSource cts = new CancellationTokenSource();
 		volatile bool done;
@@ -174,6 +179,7 @@ namespace UnityEngine
 		{
 			try
 			{
+				var client = Client();
 				using var r = form == null ? await client.GetAsync(url, cts.Token) : await client.PostAsync(url, new FormUrlEncodedContent(form.fields), cts.Token);
 				bytes = await r.Content.ReadAsByteArrayAsync(cts.Token);
 				if (!r.IsSuccessStatusCode) error = (int)r.StatusCode + " " + r.ReasonPhrase;
