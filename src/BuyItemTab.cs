@@ -3,7 +3,7 @@ using DarkTonic.MasterAudio;
 using ElbeTix;
 public class BuyItemTab : MonoBehaviour {
 	private int[] prices = new int[]{500,1000,1000,1000,1000,1000,300,500};
-	private string[] des = new string[]{"vaccine","doll","sunny","cleaner","dog","saving","food1","food2"};
+	private string[] des = new string[]{"doll","vaccine","sunny","cleaner","dog","saving","food1","food2"};
 	public static BuyItemTab instance;
 	public UILabel priceLabel;
 	public UILabel itemDescription;

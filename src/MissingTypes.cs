@@ -29,8 +29,8 @@ public interface IRadioSwitch {
 }
 
 public enum InGameCurrency {coin, gem, tickC, tickG};
-public enum FarmItem {vaccine, doll, sunny, cleaner, dog, saving, food1, food2};
-public enum ItemType {vaccine, doll, sunny, cleaner, dog, saving, food1, food2};
+public enum FarmItem {doll, vaccine, sunny, cleaner, dog, saving, food1, food2};
+public enum ItemType {doll, vaccine, sunny, cleaner, dog, saving, food1, food2};
 public enum FarmEventEnum {none, rain, snow, famine, hygene, wolf};
 public enum ShepherdMissionEnum {none, coin1k, coin2k, coin3k, coin4k, coin5k, grow5, grow20, evolve3, evolve15};
 public enum ReplayEnum {tut1, tut2, tut3, tut4, tut5, tut6, questlog};

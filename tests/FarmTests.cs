@@ -292,33 +292,39 @@ public class FarmTests : IDisposable
 	public void BuyFarmItems()
 	{
 		Player();
-		// The coins the tutorial leaves at stage 3: a lamb (400) and a feed (20) bought. Its vaccine is the page's first item.
-		Ok(c => PlayerProfile.statsQuery(new StatsQuery(StatsAction.spend, "coin", 420), c));
-		Farm(3, () => S.coin = 580);
+		// The coins the tutorial leaves at stage 3: a lamb (400) and a feed (10) bought. The lucky doll is the page's first item.
+		Ok(c => PlayerProfile.statsQuery(new StatsQuery(StatsAction.spend, "coin", 410), c));
+		Farm(3, () => S.coin = 590);
 		Press("HUD/ItemButton");
-		Assert.Equal(("500", D("vaccine"), D("buy")), (Text("Shop/Items/Price"), Text("Shop/Items/Description"), Text("Shop/Items/Buy/Label")));
+		Assert.Equal(("500", D("doll"), D("buy")), (Text("Shop/Items/Price"), Text("Shop/Items/Description"), Text("Shop/Items/Buy/Label")));
+		Press("Shop/Items/vaccine");
+		Assert.Equal((1000.ToString("N0"), D("vaccine")), (Text("Shop/Items/Price"), Text("Shop/Items/Description")));
 		Send("Shop/Items");
 		Assert.Equal(D("confirmBuy"), Text("Confirm/Text"));
 		Yes();
-		Assert.Equal((80, true, 4, true), (Coin, S.HasItem(FarmItem.vaccine), S.tutorialStage, On("World/Vaccine")));
+		// The server refuses what the coins do not cover.
+		Assert.Equal((false, 590, 3, D("buy")), (S.HasItem(FarmItem.vaccine), Coin, S.tutorialStage, Text("Shop/Items/Buy/Label")));
+		// The tutorial's way on: the 10 gems a new player starts with, traded for coins.
+		Press("HUD/CoinButton");
+		Send("Shop/Coins");
+		Yes(false);
+		Assert.True(World.Until(() => Coin == 1590));
+		Press("HUD/ItemButton");
+		Send("Shop/Items");
+		Yes();
+		Assert.Equal((590, true, 4, true), (Coin, S.HasItem(FarmItem.vaccine), S.tutorialStage, On("World/Vaccine")));
 		Assert.Equal((D("owned"), false), (Text("Shop/Items/Buy/Label"), O("Shop/Items/Buy").collider.enabled));
-		Server("coin", 80);
+		Server("coin", 590);
 		Assert.Equal(D("A027"), Talk()[0]);
 		Press("Shop/Items/food1");
 		Assert.Equal(("300", D("food1")), (Text("Shop/Items/Price"), Text("Shop/Items/Description")));
 		Send("Shop/Items");
 		Yes();
-		// The server refuses what the coins left do not cover.
-		Assert.Equal((false, 80, D("buy")), (S.HasItem(FarmItem.food1), Coin, Text("Shop/Items/Buy/Label")));
-		Ok(c => PlayerProfile.statsQuery(new StatsQuery(StatsAction.earn, "coin", 300), c));
-		S.coin += 300;
-		Send("Shop/Items");
-		Yes();
-		Assert.Equal((80, true, 4.0), (Coin, S.HasItem(FarmItem.food1), Math.Round((S.foodExpire - Now).TotalHours, 2)));
+		Assert.Equal((290, true, 4.0), (Coin, S.HasItem(FarmItem.food1), Math.Round((S.foodExpire - Now).TotalHours, 2)));
 		Assert.Equal((true, D("food1")), (Host.Find("food(Clone)") != null, AndroidNotificationManager.instance.scheduled.Single().title));
 		Press("Shop/Items/food2");
 		Assert.Equal(D("owned"), Text("Shop/Items/Buy/Label"));
-		Server("coin", 80);
+		Server("coin", 290);
 	}
 
 	[Fact]
