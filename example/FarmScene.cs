@@ -186,7 +186,7 @@ public static class FarmScene
 		var ssp = set.AddComponent<SysSettingPanel>();
 		UISlider Bar(string n, float y)
 		{
-			var s = A<UISlider>(G(n, set, 0, y));
+			var s = A<UISlider>(G(n, set, 0, y), b => b.onChange = ssp.applyMusic);
 			s.gameObject.AddComponent<Collider>();
 			A<ProgressBarColor>(s.gameObject, c => { c.sprite = W("Fill", s.gameObject); c.gradient = new Gradient { colorKeys = new[] { new GradientColorKey(new Color(1, 0.3f, 0.3f), 0), new GradientColorKey(new Color(0.3f, 1, 0.3f), 1) } }; });
 			return s;

@@ -247,14 +247,13 @@ public class PanelTests : IDisposable
 		var music = Go("Settings/Music").GetComponent<UISlider>();
 		Color Lang(string l) => Go("Settings/" + l).GetComponent<UISprite>().color;
 		Assert.Equal((1f, 1f, Color.white, Color.grey, "Support"), (sound.value, music.value, Lang("en"), Lang("jp"), Text("HUD/SupportButton/Label")));
-		sound.value = 0.3f;
-		Send("Settings", "applyMusic");
+		// A drag across a slider, as NGUI's touch gives it, previews its volume.
+		sound.SendMessage("OnDrag", new Vector2(-70, 0));
 		Assert.Equal((0.3f, 1f), (MasterAudio.MasterVolumeLevel, SettingData.instance.sfxVolume));
 		Press("Settings/Close");
 		Assert.Equal(1f, MasterAudio.MasterVolumeLevel);
 		Press("HUD/SettingsButton");
 		Assert.Equal(1f, sound.value);
-		// A drag across a slider, as NGUI's touch gives it.
 		foreach (var (bar, dx) in new[] { (sound, -50), (music, -25) }) bar.SendMessage("OnDrag", new Vector2(dx, 0));
 		Press("Settings/jp");
 		Assert.Equal((Color.grey, Color.white, Color.white), (Lang("en"), Lang("jp"), Lang("Cloud")));

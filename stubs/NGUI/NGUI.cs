@@ -65,11 +65,15 @@ public class UIProgressBar : MonoBehaviour
 
 public class UISlider : UIProgressBar
 {
+	// What the scene wires to the slider's change, called after a drag has moved the value.
+	public System.Action onChange;
+
 	// A drag across the slider moves its value by the distance over its width (its widget's, else 100).
 	void OnDrag(Vector2 delta)
 	{
 		var w = GetComponent<UIWidget>();
 		value += delta.x / (w != null ? w.width : 100);
+		if (onChange != null) onChange();
 	}
 }
 
