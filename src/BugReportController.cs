@@ -40,6 +40,12 @@ public class BugReportController:MonoBehaviour
 
     void OnQnASent(string error, string message)
     {
+        // A failed send is shown under the player's echoed line, in place of the auto reply.
+        if (error != null)
+        {
+            textList.Add("[FF0000]" + error + "[-]");
+            return;
+        }
         // The auto reply is added once per opening of the window, after the first message is sent.
         if (firstEnq)
         {

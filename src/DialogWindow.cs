@@ -60,6 +60,8 @@ public class DialogWindow : MonoBehaviour {
 		dialogStop.SetActive(false);
 
 		speakerSprite.localPosition = speakerStartPos;
+		// The last sequence's fade-out left the window sprite transparent.
+		windowSprite.alpha = 1;
 		window.SetActive(true);
 
 		while(timer < 1) {

@@ -16,6 +16,7 @@ public class LanguageButton : MonoBehaviour {
 		if (pressed) {
 			mySprite.color = Color.grey;
 		} else {
+			mySprite.color = Color.white;
 			MasterAudio.PlaySoundAndForget("Click");
 			transform.parent.GetComponent<SysSettingPanel>().chooseLanguage(lang);
 		}

@@ -85,15 +85,23 @@ public class MailPanel : MonoBehaviour
 			return;
 		}
 		collecting = true;
-		PlayerProfile.updateMail(mailID, MailAction.CollectAttachment, new ZallaDexProfileCallback(OnRewardCollected));
+		// The reply pays the mail that was asked for, even if another mail is open by then.
+		ClientReward requested = reward;
+		int requestedID = mailID;
+		PlayerProfile.updateMail(mailID, MailAction.CollectAttachment, (error, message) => OnRewardCollected(error, requested, requestedID));
 	}
 
-	void OnRewardCollected(string error, string message) {
+	void OnRewardCollected(string error, ClientReward collected, int collectedID) {
 		if (error == null) {
-			reward.collect();
+			collected.collect();
+			if (collectedID != mailID) {
+				return;
+			}
 			collectButton.SetState(UIButtonColor.State.Disabled, true);
 			collectLabel.text = TextLocalization.Language.text("collected");
 			collectButton.collider.enabled = false;
+		} else if (collectedID == mailID) {
+			collecting = false;
 		}
 	}
 }

@@ -481,14 +481,14 @@ public class SaveData
             {
                 try
                 {
-                    instance.playerID = _json["playerID"];
-                    instance.playerName = _json["playerName"];
-                    instance.dailyRevenueHi = _json["dailyRevenueHi"].AsInt;
-                    
-                    if((string)_json["hash"] != EncryptionHash.Md5Sum(instance.playerID + instance.playerName + instance.dailyRevenueHi.ToString()))
+                    if((string)_json["hash"] != EncryptionHash.Md5Sum((string)_json["playerID"] + (string)_json["playerName"] + _json["dailyRevenueHi"].AsInt.ToString()))
                     {
                         throw new Exception();
                     }
+
+                    instance.playerID = _json["playerID"];
+                    instance.playerName = _json["playerName"];
+                    instance.dailyRevenueHi = _json["dailyRevenueHi"].AsInt;
                 }
                 catch
                 {
@@ -670,6 +670,7 @@ public class SaveData
             {
                 instance.playerID = _json["playerID"];
                 instance.playerName = _json["playerName"];
+                instance.dailyRevenueHi = _json["dailyRevenueHi"].AsInt;
                 instance.fbID = _json["fbID"];
                 instance.googleID = _json["googleID"];
 

@@ -16,12 +16,13 @@ public class SheepSprite : MonoBehaviour
 	private bool autoDestroy;
 
 	/// <summary>
-	/// Showing a new sheep first destroys the previous one and stops any running alpha tween.
+	/// Showing a new sheep first destroys the previous one and stops any running alpha tween or fade.
 	/// </summary>
 	public void Show(string sheep, bool hideDestroy = true)
 	{
 		if (mySheep != null)
 		{
+			StopAllCoroutines();
 			Destroy(mySheep);
 			galleryTimer = 1f;
 			sprites = new SpriteRenderer[0];
@@ -80,7 +81,7 @@ public class SheepSprite : MonoBehaviour
 	/// </summary>
 	IEnumerator FadeAnimation()
 	{
-		Animator anim = GetComponentInChildren<Animator>();
+		Animator anim = mySheep.GetComponentInChildren<Animator>();
 		anim.speed = 0f;
 		
 		for (int i = 0; i < sprites.Length; i++)
@@ -146,6 +147,7 @@ public class SheepSprite : MonoBehaviour
 	{
 		if (mySheep != null)
 		{
+			StopAllCoroutines();
 			Destroy(mySheep);
 			galleryTimer = 1f;
 			sprites = new SpriteRenderer[0];

@@ -117,6 +117,7 @@ public class ShephardInit : MonoBehaviour
         // offline alert instead of stats.
         if (petLoading ==-1 || !timeLoaded)
         {
+            Loading.Hide();
             offlineAlert.SetActive(true);
         }
         else
@@ -134,6 +135,7 @@ public class ShephardInit : MonoBehaviour
         }
         else
         {
+            Loading.Hide();
             instance.offlineAlert.SetActive(true);
         }
     }

@@ -107,6 +107,7 @@ public class ShephardLogin : MonoBehaviour
         if (!ElbeTix.PlayerProfile.getPlayerInfo(playerInfoFinished))
         {
             Debug.Log("failed to initiate get player info");
+            ShephardInit.OfflineStart("info:failed to initiate get player info");
         }
     }
 

@@ -64,6 +64,7 @@ public class ShephardRegister : MonoBehaviour
         if (!ElbeTix.PlayerProfile.getPlayerInfo(playerInfoFinished))
         {
             Debug.Log("failed to initiate get player info");
+            ShephardInit.OfflineStart("failed to initiate get player info");
         }
     }
 

@@ -550,6 +550,7 @@ public class FarmTests : IDisposable
 		DialogWindow.RemoveListener(closed);
 		DialogWindow.Add(new Dialog("x", null));
 		Host.Run(1);
+		Assert.Equal(1, O("Dialog").GetComponent<UISprite>().alpha);
 		Tap();
 		// A line added while the window slides out is shown after it.
 		Host.Run(0.2f);
@@ -607,6 +608,8 @@ public class FarmTests : IDisposable
 		herd.SetPath("Pond");
 		for (int i = 0; i < 600 && herd.IsMoving; i++)
 		{
+			// A target with no route, set on the way, keeps the route under way.
+			if (i == 5) herd.SetPath(new GameObject("Shed").AddComponent<Waypoint>());
 			Host.Run(1 / 30f);
 			if (stops.LastOrDefault() != herd.currentWaypoint.name) stops.Add(herd.currentWaypoint.name);
 		}

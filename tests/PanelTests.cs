@@ -102,6 +102,17 @@ public class PanelTests : IDisposable
 		Ok(d => PlayerProfile.getMail(d));
 		var m = Assert.Single(PlayerProfile.Mail);
 		Assert.Equal(("Gift", true, true), (m.subject, m.isRead, m.isCollected));
+		// A collect answered after another mail is opened pays the mail it was asked for.
+		Post("admin/mail", "player", "Alice", "game", game, "title", "Gems", "message", "Hi", "rewardType", "0", "reward", "gem", "amount", "5");
+		Ok(d => PlayerProfile.getMail(d));
+		Go("Mail").GetComponent<MailController>().OnEnable();
+		Press("Mail/List/Item(Clone)");
+		var panel = Go("Mail/Read").GetComponent<MailPanel>();
+		int gem = SaveData.instance.gem;
+		panel.collectReward();
+		panel.setup(0);
+		Assert.True(World.Until(() => PlayerProfile.Mail[1].isCollected));
+		Assert.Equal((1050, gem + 5), ((int)SaveData.instance.coin, (int)SaveData.instance.gem));
 	}
 
 	[Fact]
@@ -133,6 +144,15 @@ public class PanelTests : IDisposable
 		Press("HUD/SupportButton");
 		Assert.True(World.Until(() => chat.lines.Count == 5));
 		Assert.Equal(new[] { "Alice: Help me", "Support: Thanks! Your message was sent.", "Alice: Still there?" }, chat.lines.Skip(1).Take(3));
+		// A send that fails says so in place of the auto reply.
+		Env("http_proxy", "http://127.0.0.1:1");
+		input.value = "Lost";
+		Send("Support/Input", "OnSubmit");
+		Assert.True(World.Until(() => chat.lines.Count == 7));
+		Env("http_proxy", World.Url);
+		Assert.Equal("Alice: Lost", chat.lines[5]);
+		Assert.StartsWith("[FF0000]", chat.lines[6]);
+		Assert.NotEqual(reply, chat.lines[6]);
 	}
 
 	// Another player of this game, made on the server with a stat, who may have the Facebook user fb-me as a friend.

@@ -142,6 +142,19 @@ public class StartTests : IDisposable
 		Assert.Equal((name, id), (SaveData.instance.playerName, SaveData.instance.googleID));
 	}
 
+	[Fact]
+	public void LoginWithoutTheServerTimeShowsOfflineAlert()
+	{
+		Env("http_proxy", "http://127.0.0.1:1");
+		Scenes.Register();
+		Host.LoadScene(0);
+		Host.Run(1);
+		Env("http_proxy", World.Url);
+		Register("Tim");
+		Assert.True(World.Until(() => Active("Boot/OfflineAlert")));
+		Assert.False(Active("Boot/Loading/Label"));
+	}
+
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -163,7 +176,7 @@ public class StartTests : IDisposable
 	{
 		Boot();
 		var s = SaveData.instance;
-		(s.playerName, s.playerID, s.fbID, s.tutorialStage) = ("Eve", "123456789", "fb9", 4);
+		(s.playerName, s.playerID, s.fbID, s.tutorialStage, s.dailyRevenueHi) = ("Eve", "123456789", "fb9", 4, 70);
 		SystemSettings.SettingData.instance.language = "jp";
 		SaveData.save();
 		void Restarted()
@@ -171,10 +184,15 @@ public class StartTests : IDisposable
 			World.Restart();
 			Boot();
 			s = SaveData.instance;
-			Assert.Equal(("Eve", "fb9", 4), (s.playerName, s.fbID, s.tutorialStage));
+			Assert.Equal(("Eve", "fb9", 4, 70), (s.playerName, s.fbID, s.tutorialStage, (int)s.dailyRevenueHi));
 			Assert.Equal(("ID 123456789", "logo_jp", "ふわふわ羊"), (Text("Boot/ID"), Logo(), Language.text("AA01001")));
 			Assert.False(Active("Boot/Login/Name"));
 		}
+		Restarted();
+		// A save whose high score fails the integrity check, then one that does not decrypt: both give way to the backup.
+		var tampered = SimpleJSON.JSON.Parse(StringCipher.Decrypt(PlayerPrefs.GetString("data")));
+		tampered["dailyRevenueHi"].AsInt = 9999;
+		PlayerPrefs.SetString("data", StringCipher.Encrypt(tampered.ToString()));
 		Restarted();
 		PlayerPrefs.SetString("data", "corrupt");
 		Restarted();

@@ -381,6 +381,13 @@ public class WidgetTests
 		Assert.InRange(body.color.r, 0.2f, 0.8f);
 		Host.Run(0.8f);
 		Assert.Equal((Color.white, 1f), (body.color, anim.speed));
+		// A sheep shown and faded in the same frame holds and resumes its own animation, not the old sheep's.
+		s.Show("AA01001");
+		s.FadeIn();
+		var lamb = Kids(holder)[^1].GetComponentInChildren<Animator>();
+		Assert.Equal(0f, lamb.speed);
+		Host.Run(1.2f);
+		Assert.Equal(1f, lamb.speed);
 		holder.SetActive(false);
 		Host.Frame();
 		Assert.Empty(Kids(holder));

@@ -68,21 +68,21 @@ namespace ElbeTix {
 
 		// ========== [ Leaderboard ] ==========
 		public static Ranking[] readLeaderboard(string key){
-			if (_instance.leaderboardCacheIndex == null) {
+			if (_instance.leaderboardCacheIndex == null || _instance.leaderboardCacheIndex [key] ["leaderboard"] == null) {
 				return null;
 			} else {
 				return _instance.leaderboardCache [_instance.leaderboardCacheIndex [key] ["leaderboard"].AsInt];
 			}
 		}
 		public static Ranking[] readLeaderboardTop(string key){
-			if (_instance.leaderboardCacheIndex == null) {
+			if (_instance.leaderboardCacheIndex == null || _instance.leaderboardCacheIndex[key]["leaderboardTop"] == null) {
 				return null;
 			} else {
 				return _instance.leaderboardCache[_instance.leaderboardCacheIndex[key]["leaderboardTop"].AsInt];
 			}
 		}
 		public static Ranking[] readLeaderboardFriends(string key){
-			if (_instance.leaderboardCacheIndex == null) {
+			if (_instance.leaderboardCacheIndex == null || _instance.leaderboardCacheIndex[key]["leaderboardFriends"] == null) {
 				return null;
 			} else {
 				return _instance.leaderboardCache[_instance.leaderboardCacheIndex[key]["leaderboardFriends"].AsInt];
@@ -761,13 +761,14 @@ namespace ElbeTix {
 
 			if (action == MailAction.Delete) {
 				int count = 0;
-				Mail[] mailCacheTemp = new Mail[_instance.mailCache.Length - 1];
+				Mail[] mailCacheTemp = new Mail[_instance.mailCache.Length];
 				for (int i = 0; i < _instance.mailCache.Length; i++) {
 					if (_instance.mailCache [i].mid != MailID) {
 						mailCacheTemp [count] = _instance.mailCache [i];
 						count++;
 					}
 				}
+				System.Array.Resize(ref mailCacheTemp, count);
 				_instance.mailCache = mailCacheTemp;
 			}
 
@@ -1357,6 +1358,8 @@ namespace ElbeTix {
 				callback.Invoke(null, imageRequest.texture);
 				System.IO.File.WriteAllBytes(Application.persistentDataPath+"/"+fbid+".png", imageRequest.texture.EncodeToPNG());
 				PlayerPrefs.SetString(fbid, System.DateTime.Now.ToString());
+			} else {
+				callback.Invoke(imageRequest.error, null);
 			}
 		}
 		

@@ -182,10 +182,11 @@ namespace WaypointSystem
 
         public void SetPath(Waypoint target)
         {
-            path = GetPath(target);
-            // An unreachable target keeps the old route but loses the old path array.
-            if (path == null)
+            Waypoint[] newPath = GetPath(target);
+            // An unreachable target keeps the old route and its path array.
+            if (newPath == null)
                 return;
+            path = newPath;
 
             pathIdx = 0;
             // If already moving to path[1], skip path[0] so the agent doesn't turn back to where

@@ -114,6 +114,7 @@ namespace UnityEngine
 	{
 		internal bool started;
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+		public void StopAllCoroutines() => Engine.StopCoroutines(this);
 		public void Invoke(string method, float seconds) => Engine.invokes.Add((this, method, Time.time + seconds, Time.frameCount));
 	}
 
