@@ -148,7 +148,8 @@ public class StartTests : IDisposable
 		Env("http_proxy", "http://127.0.0.1:1");
 		Scenes.Register();
 		Host.LoadScene(0);
-		Host.Run(1);
+		// Two seconds of frames in real time, for the server time's request to be refused.
+		World.Until(() => false, 2);
 		Env("http_proxy", World.Url);
 		Register("Tim");
 		Assert.True(World.Until(() => Active("Boot/OfflineAlert")));
