@@ -11,11 +11,11 @@ public class MissionTab : MonoBehaviour {
 		replayButtons[3].SetActive(SaveData.instance.tutorialStage>3);
 		replayButtons[4].SetActive(SaveData.instance.tutorialStage>7);
 		replayButtons[5].SetActive(SaveData.instance.tutorialStage>20);
-		if (SaveData.instance.currentMission == 0) {
+		if (SaveData.instance.currentMission == ShepherdMissionEnum.none) {
 			missionText.text = string.Empty;
 			replayButtons[6].SetActive(false);
 		} else {
-			string missionName = ((int)SaveData.instance.currentMission<=5)?"coinMission":"growMission";
+			string missionName = (SaveData.instance.currentMission<=ShepherdMissionEnum.coin5k)?"coinMission":"growMission";
 			StringBuilder strB = new StringBuilder("[000000]【");
 			strB.Append(TextLocalization.Language.text(missionName));
 			strB.Append("】\n");

@@ -123,17 +123,17 @@ public class ReplayButton : MonoBehaviour
 				DialogWindow.Add(TextLocalization.Language.dialog("A058"));
 				break;
 			case ReplayEnum.questlog:
-				// Mission 0 queues nothing, so the quest log stays silent.
-				if ((int)SaveData.instance.currentMission != 0)
+				// Without a mission nothing is queued, so the quest log stays silent.
+				if (SaveData.instance.currentMission != ShepherdMissionEnum.none)
 				{
-					string dal = "growMission";
-					// Missions 1 to 5 are described as coin missions and every higher one as a
-					// grow mission.
-					if ((int)SaveData.instance.currentMission <= 5)
+					string missionName = "growMission";
+					// The coin missions, coin1k to coin5k, are described as coin missions and every
+					// higher one as a grow mission.
+					if (SaveData.instance.currentMission <= ShepherdMissionEnum.coin5k)
 					{
-						dal = "coinMission";
+						missionName = "coinMission";
 					}
-					DialogWindow.Add(TextLocalization.Language.dialog("A059", TextLocalization.Language.text(dal)));
+					DialogWindow.Add(TextLocalization.Language.dialog("A059", TextLocalization.Language.text(missionName)));
 					// The mission value's ToString() is itself used as a text key, so every
 					// mission value needs a matching localization entry.
 					DialogWindow.Add(TextLocalization.Language.dialog("A060", TextLocalization.Language.text(SaveData.instance.currentMission.ToString())));
