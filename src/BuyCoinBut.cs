@@ -26,7 +26,7 @@ public class BuyCoinBut : MonoBehaviour
             MasterAudio.PlaySoundAndForget("Click");
             mySprite.color = Color.white;
             // N0 adds group separators, so 1500 shows as "1,500" in English locales.
-            BuyCoinTab.instance.priceLabel.text = ((int)gemCost).ToString("N0");
+            BuyCoinTab.instance.priceLabel.text = gemCost.ToString("N0");
             BuyCoinTab.instance.gemCost = gemCost;
         }
     }

@@ -12,7 +12,7 @@ public class BuyCoinTab : MonoBehaviour
     void Awake()
     {
         instance = this;
-        priceLabel.text = ((int)gemCost).ToString("N0");
+        priceLabel.text = gemCost.ToString("N0");
     }
 
     /// <summary>

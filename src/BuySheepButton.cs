@@ -144,7 +144,7 @@ public class BuySheepButton : MonoBehaviour {
 	void onPetDrawn(string error, string message) {
 		Loading.Hide();
 		if (error == null) {
-			Sheep newSheep = SheepSpawner.AddSheep((string)ShephardConfig.SheepCfg[PlayerProfile.LastPet.type]["child"]);
+			Sheep newSheep = SheepSpawner.AddSheep(ShephardConfig.SheepCfg[PlayerProfile.LastPet.type]["child"]);
 			SaveData.instance.AddSheep(newSheep, PlayerProfile.LastPet.id);
 			ObservePanel.subject = newSheep;
 			OpenPanelButton.Open(observePanel);

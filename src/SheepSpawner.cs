@@ -472,7 +472,7 @@ public class SheepSpawner : MBehaviour {
 		} else {
 			pos += instance.spawnPoint;
 		}
-		GameObject o = (UnityEngine.GameObject) Instantiate(Resources.Load(@"Item/" + ItemName));
+		GameObject o = (GameObject) Instantiate(Resources.Load(@"Item/" + ItemName));
 
 		o.transform.position = new Vector3(pos.x, pos.y, instance.transform.position.z); 
 	}
