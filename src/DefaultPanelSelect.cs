@@ -12,16 +12,14 @@ public class DefaultPanelSelect : MonoBehaviour
 			return;
 		
 		Transform myTransform = this.transform;
-		GameObject childObject = null;
 		
 		for(int i = 0; i < myTransform.childCount; i++)
 		{
 			Transform child = myTransform.GetChild(i);
-			childObject = child.gameObject;
 		
 			//if it's the default panel, don't disable it!
 			if(child != defaultPanel)
-				childObject.SetActive(false);
+				child.gameObject.SetActive(false);
 		}
 		
 		defaultPanel.gameObject.SetActive(true);

@@ -252,8 +252,7 @@ public class SheepSpawner : MBehaviour {
 					birthTime = birthTime.AddMinutes(SaveData.instance.minutesFed);
 					SaveData.instance.sheepJSON[ElbeTix.PlayerProfile.PetList[i].id.ToString()]["birthtime"] = birthTime.ToString("MM-dd-yyyy HH:mm:ss");
 				}
-				TimeSpan timeSpan = ElbeTix.PlayerProfile.ServerTime - birthTime;
-				float age = (float)timeSpan.TotalMinutes;
+				float age = (float)(ElbeTix.PlayerProfile.ServerTime - birthTime).TotalMinutes;
 				float matureTime = ShephardConfig.SheepCfg[ElbeTix.PlayerProfile.PetList[i].type]["growth"].AsFloat;
 				// Old age at eight times the growth time takes priority over growing up, and
 				// applies to children and adults (status 0 or 1) alike.
