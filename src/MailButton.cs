@@ -18,11 +18,11 @@ public class MailButton : MonoBehaviour
 		mySprite = GetComponent<UISprite>();
 	}
 
-	public void setup(string subject, bool read, int mid)
+	public void setup(string subject, bool read, int index)
 	{
 		subjectLabel.text = subject;
 		readLabel.enabled = !read;
-		mailIndex = mid;
+		mailIndex = index;
 		gameObject.SetActive(true);
 	}
 

@@ -24,25 +24,25 @@ public class MailPanel : MonoBehaviour
 		mailbodyLabel.text = " ";
 		delButton.SetActive(false);
 	}
-	public void setup(int mid)
+	public void setup(int index)
 	{
-		mailID = PlayerProfile.Mail[mid].mid;
-		if (!PlayerProfile.Mail[mid].isRead) {
+		mailID = PlayerProfile.Mail[index].mid;
+		if (!PlayerProfile.Mail[index].isRead) {
 			PlayerProfile.updateMail(mailID, MailAction.Read, new ZallaDexProfileCallback(OnMailUpdated));
 		}
 		collecting = false;
 		StringBuilder sb = new StringBuilder();
-		sb.Append(TextLocalization.Language.text("sender")).Append(": ").Append(PlayerProfile.Mail[mid].sender).Append('\n');
-		sb.Append(TextLocalization.Language.text("subject")).Append(": ").Append(PlayerProfile.Mail[mid].subject).Append('\n');
-		sb.Append(TextLocalization.Language.text("date")).Append(": ").Append(PlayerProfile.Mail[mid].date.Substring(0, 10)).Append('\n').Append('\n');
-		sb.Append(PlayerProfile.Mail[mid].message);
+		sb.Append(TextLocalization.Language.text("sender")).Append(": ").Append(PlayerProfile.Mail[index].sender).Append('\n');
+		sb.Append(TextLocalization.Language.text("subject")).Append(": ").Append(PlayerProfile.Mail[index].subject).Append('\n');
+		sb.Append(TextLocalization.Language.text("date")).Append(": ").Append(PlayerProfile.Mail[index].date.Substring(0, 10)).Append('\n').Append('\n');
+		sb.Append(PlayerProfile.Mail[index].message);
 		mailbodyLabel.text = sb.ToString();
-		if (PlayerProfile.Mail[mid].reward.rewardType < 0) {
+		if (PlayerProfile.Mail[index].reward.rewardType < 0) {
 			attachment.SetActive(false);
 		} else {
-			reward.type = (RewardType)PlayerProfile.Mail[mid].reward.rewardType;
-			reward.rewardEnum = PlayerProfile.Mail[mid].reward.rewardEnum;
-			reward.amount = PlayerProfile.Mail[mid].reward.amount;
+			reward.type = (RewardType)PlayerProfile.Mail[index].reward.rewardType;
+			reward.rewardEnum = PlayerProfile.Mail[index].reward.rewardEnum;
+			reward.amount = PlayerProfile.Mail[index].reward.amount;
 			sb = new StringBuilder();
 			sb.Append(TextLocalization.Language.text("attach")).Append(":\n");
 			if (reward.type == RewardType.item) {
@@ -52,7 +52,7 @@ public class MailPanel : MonoBehaviour
 				sb.Append(TextLocalization.Language.text(((InGameCurrency)reward.rewardEnum).ToString())).Append(' ').Append(reward.amount);
 			}
 			attachmentLabel.text = sb.ToString();
-			if (!PlayerProfile.Mail[mid].isCollected) {
+			if (!PlayerProfile.Mail[index].isCollected) {
 				collectButton.SetState(UIButtonColor.State.Normal, true);
 				collectButton.collider.enabled = true;
 				collectLabel.text = TextLocalization.Language.text("collect");

@@ -72,7 +72,7 @@ public class SellSheepButton : MonoBehaviour
 		}
 
 		price = 0;
-		string mystyle = ObservePanel.subject.breedName;
+		string breed = ObservePanel.subject.breedName;
 		// Integer division steps the reward by two stars, e.g. star 1 or 2 gives 5 XP, star 3 or 4
 		// gives 8, star 5 gives 11.
 		int myxp = 3*((ShephardConfig.SheepCfg[ObservePanel.subject.breedName]["star"].AsInt - 1)/2) + 5;
@@ -109,7 +109,7 @@ public class SellSheepButton : MonoBehaviour
 			ElbeTix.PlayerProfile.statsQuery(new ElbeTix.StatsQuery(ElbeTix.StatsAction.earn, "coin", price), onCoinUpdate);
 			
 			// The per-breed sold count, daily revenue and total only grow for priced sales.
-			SaveData.instance.sheepSold[mystyle].AsInt = SaveData.instance.sheepSold[mystyle].AsInt + 1;
+			SaveData.instance.sheepSold[breed].AsInt = SaveData.instance.sheepSold[breed].AsInt + 1;
 			SaveData.instance.dailyRevenue += price;
 				
 			if (SaveData.instance.dailyRevenue > SaveData.instance.dailyRevenueHi)

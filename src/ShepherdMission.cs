@@ -13,17 +13,17 @@ public class ShepherdMission
 		finished = SaveData.instance.currentMission;
 		// Random.Range with ints excludes the upper bound, so this picks values 1 to 9; none
 		// (assumed 0) is never drawn.
-		ShepherdMissionEnum shepherdMissionEnum = (ShepherdMissionEnum)Random.Range(1, 10);
-		string id = "growMission";
+		ShepherdMissionEnum mission = (ShepherdMissionEnum)Random.Range(1, 10);
+		string missionName = "growMission";
 		// Relies on the coin missions being ordered at or below coin5k in the enum; reordering the
 		// enum changes which missions count as coin ones.
-		if (shepherdMissionEnum <= ShepherdMissionEnum.coin5k)
+		if (mission <= ShepherdMissionEnum.coin5k)
 		{
-			id = "coinMission";
+			missionName = "coinMission";
 		}
-		DialogWindow.Add(TextLocalization.Language.dialog("A059", TextLocalization.Language.text(id)));
-		DialogWindow.Add(TextLocalization.Language.dialog("A060", TextLocalization.Language.text(shepherdMissionEnum.ToString())));
-		return shepherdMissionEnum;
+		DialogWindow.Add(TextLocalization.Language.dialog("A059", TextLocalization.Language.text(missionName)));
+		DialogWindow.Add(TextLocalization.Language.dialog("A060", TextLocalization.Language.text(mission.ToString())));
+		return mission;
 	}
 
 	public static void AddCoinEarned(int coin)

@@ -1,14 +1,14 @@
 // An int kept xor-masked in memory with a random mask per value.
 public struct safeInt {
-	int v, m;
+	int masked, mask;
 
 	public static implicit operator safeInt(int i) {
-		int m = System.Random.Shared.Next();
-		return new safeInt { v = i ^ m, m = m };
+		int mask = System.Random.Shared.Next();
+		return new safeInt { masked = i ^ mask, mask = mask };
 	}
 
 	public static implicit operator int(safeInt s) {
-		return s.v ^ s.m;
+		return s.masked ^ s.mask;
 	}
 
 	public static safeInt operator ++(safeInt s) {
